@@ -146,7 +146,7 @@ public class RandomVillager : MonoBehaviour {
 		}
 		
 		//Only used to hide generic guard in offline mode.
-		if (aiMind != null) BroadcastMessage ("OnRandomized");
+		if (aiMind != null) BroadcastMessage ("OnRandomized", SendMessageOptions.DontRequireReceiver);
 		
 		Destroy (this);
 	}

@@ -192,7 +192,7 @@ public class ShowPlots : MonoBehaviour
         hover.Clear();
     }
 
-    public Building[] FindBuildings(string nameMatch, int level)
+    public Building[] FindBuildings(string nameMatch, int level = 0)
     {
         List<Building> results = new List<Building>();
 

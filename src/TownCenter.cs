@@ -20,7 +20,7 @@ public class TownCenter : MonoBehaviour {
 		get {
 			// The spawn-rate attribute shortens the delay: 25 s with a rate of 0.2 gives 20 s. A
 			// rate of 1 or more makes the delay zero or negative.
-			return villagerRespawnTime * (1.0f - buildingAttributeValues[(int)BuildingAttribute.AttributeType.vilager_spawn_rate]);
+			return villagerRespawnTime * (1.0f - buildingAttributeValues[(int)BuildingAttribute.AttributeType.villager_respawn]);
 		}
 	}
 
@@ -345,7 +345,7 @@ public class TownCenter : MonoBehaviour {
     public void SpawnVillager(Vector3 point)
     {
         if (lastVillagerSpawnTime > 0.0f) {
-            lastVillagerSpawnTime = buildingAttributeValues[(int)BuildingAttribute.AttributeType.vilager_spawn_rate];
+            lastVillagerSpawnTime = buildingAttributeValues[(int)BuildingAttribute.AttributeType.villager_respawn];
         }
         
         Vector3 thisPoint = myTransform.position;
@@ -394,9 +394,9 @@ public class TownCenter : MonoBehaviour {
         if (Time.time > lastIncomeTime + (1.0f / incomeRate)) {
             int changePerSec = (int)Mathf.Floor(incomeRate * (Time.time - lastIncomeTime));
             // Worked example: incomeRate 5 and 1.0 s elapsed give changePerSec 5; with
-            // percentage_profit 0.2 that floors to 6, times 10 villagers gives 60 coins. The floor
+            // bonus_coin_rate 0.2 that floors to 6, times 10 villagers gives 60 coins. The floor
             // is taken before multiplying by population.
-            int incomeChange = (int)Mathf.Floor(changePerSec * (1.0f + buildingAttributeValues[(int)BuildingAttribute.AttributeType.percentage_profit])) * population;
+            int incomeChange = (int)Mathf.Floor(changePerSec * (1.0f + buildingAttributeValues[(int)BuildingAttribute.AttributeType.bonus_coin_rate])) * population;
             // Writes the field directly rather than the coins setter, so the HUD gets no
             // CoinUpdate for income and totalCoins has to be raised by hand on the next line.
             _coins += incomeChange;
@@ -699,7 +699,7 @@ public class TownCenter : MonoBehaviour {
     // Rebirth
     public static void Rebirth()
     {
-        // Requires at least one building with the rebirth_shrine attribute in use, and a dead
+        // Requires at least one building with the resurect_time attribute in use, and a dead
         // player.
         if (!canRebirth || !instance.player.isDead)
             return;
@@ -733,7 +733,7 @@ public class TownCenter : MonoBehaviour {
 
     public static bool canRebirth {
         get {
-            if (instance.buildingAttributeValues[(int)BuildingAttribute.AttributeType.rebirth_shrine] > 0.0f) {
+            if (instance.buildingAttributeValues[(int)BuildingAttribute.AttributeType.resurect_time] > 0.0f) {
                 return true;
             }
             return false;
@@ -765,9 +765,9 @@ public class TownCenter : MonoBehaviour {
         Achievement mapSecrets = AchievementMaster.FindAchievement("Cartographer");
 
         GameObject pickupsGO = GameObject.Find("Pickups");
-        PlayerPickup[] pickupArray = null;
+        ItemPickup[] pickupArray = null;
         if (pickupsGO != null) {
-            pickupArray = pickupsGO.GetComponentsInChildren<PlayerPickup>();
+            pickupArray = pickupsGO.GetComponentsInChildren<ItemPickup>();
         }
 
         // The coroutine stops once all six achievements are done, and never runs in Skill or
@@ -803,7 +803,7 @@ public class TownCenter : MonoBehaviour {
             }
             if (!mapSecrets.isComplete && Application.loadedLevelName == mapSecrets.mapName && pickupArray != null) {
                 int childCount = 0;
-                foreach (PlayerPickup childGO in pickupArray) {
+                foreach (ItemPickup childGO in pickupArray) {
                     // Destroyed pickups compare equal to null, so this counts the ones still in
                     // the level. The achievement completes when none are left.
                     if (childGO != null)
@@ -920,7 +920,7 @@ public class TownCenter : MonoBehaviour {
         // Example: 10 s at incomeRate 5 gives 50; with no profit bonus and 4 villagers that is
         // 200, times 1.25 gives 250. lastIncomeTime is reset so the next Income tick counts only
         // from now.
-        int incomeChange = (int)(Mathf.Floor(changePerSec * (1.0f + buildingAttributeValues[(int)BuildingAttribute.AttributeType.percentage_profit])) * population * 1.25f);
+        int incomeChange = (int)(Mathf.Floor(changePerSec * (1.0f + buildingAttributeValues[(int)BuildingAttribute.AttributeType.bonus_coin_rate])) * population * 1.25f);
         coins += incomeChange;
         totalCoins += incomeChange;
         lastIncomeTime = Time.time;

@@ -29,7 +29,7 @@ public class TutorialHelp : MonoBehaviour {
 	{
 		// Help opens the tutorial only when no window is registered. While it runs, Cancel stops
 		// it and any other key advances.
-		if ( RBInput.GetButtonDown("Help") && ( ! isRunning) && ( WindowManager.count == 0f) )
+		if ( RBInput.GetButtonDown("Game Help") && ( ! isRunning) && ( WindowManager.count == 0f) )
 		{
 			StartTutorial();
 		}

@@ -1,0 +1,71 @@
+using UnityEngine;
+
+// The village map: the town center, its plots, villagers, player, mob master and camera.
+public static partial class Scenes {
+
+    static void Village() {
+        GameObject ground = Kit.Obj("Ground", null, "Terrain", "Terrain");
+        ground.transform.position = new Vector3(0, -0.5f, 0);
+        Kit.Box(ground, 400, 1, 400);
+
+        GameObject camera = Kit.Obj("Main Camera", null, "MainCamera", null);
+        camera.transform.position = new Vector3(0, 30, -30);
+        camera.transform.LookAt(Vector3.zero);
+        camera.AddComponent<Camera>();
+        Kit.Obj("AudioListener");
+        SFX sfx = Kit.Obj("SFXObject").AddComponent<SFX>();
+        sfx.ButtonClick = Kit.Clip("button-click");
+
+        // Plots come first, so ShowPlots has started (and hidden its plots) before the town spawns villagers.
+        GameObject plots = Kit.Obj("Plots");
+        plots.AddComponent<ShowPlots>();
+        for (int i = 0; i < 3; i++) {
+            GameObject p = Kit.Obj("Plot" + (i + 1), plots, -12 + 12 * i, 0, 12);
+            Plot plot = p.AddComponent<Plot>();
+            plot.requirePopulation = 2 * i;
+            p.AddComponent<BoxCollider>();
+            Kit.Art(Kit.Obj("PlotArea", p));
+        }
+
+        GameObject town = Kit.Obj("TownCenter");
+        TownCenter tc = town.AddComponent<TownCenter>();
+        tc.startPopulation = 3;
+        tc.villagerPrefabs = new GameObject[] { VillagerPrefab() };
+        town.AddComponent<Objectives>();
+        Kit.Obj("Respawn", town, "Respawn", null).transform.position = new Vector3(5, 0, 5);
+
+        Kit.Obj("Villagers");
+        Kit.Obj("Mobs");
+        GameObject player = Kit.Obj("Player", null, "Player", "Agents");
+        player.AddComponent<Health>();
+        player.AddComponent<PlayerMaster>();
+
+        GameObject mobMaster = Kit.Obj("MobMaster");
+        mobMaster.AddComponent<MobSpawner>();
+        Kit.Obj("Area", mobMaster, 40, 0, 40);
+
+        VillageBuildings(town);
+        VillagePlayer(player);
+        VillageVillagers(town);
+        VillageWaves(town, mobMaster);
+        VillageInterface(town);
+    }
+
+    // What each part of the game adds to the village, in its own file.
+    static partial void VillageBuildings(GameObject town);
+    static partial void VillagePlayer(GameObject player);
+    static partial void VillageVillagers(GameObject town);
+    static partial void VillageWaves(GameObject town, GameObject mobMaster);
+    static partial void VillageInterface(GameObject town);
+
+    static GameObject VillagerPrefab() {
+        GameObject v = Kit.Obj("Villager", null, "Villager", "Agents");
+        v.AddComponent<Health>();
+        v.AddComponent<NavMeshAgent>();
+        v.AddComponent<AIMind>();
+        Kit.Box(v, 1, 2, 1).center = new Vector3(0, 1, 0);
+        v.AddComponent<Rigidbody>().isKinematic = true;
+        Host.MakePrefab(v);
+        return v;
+    }
+}

@@ -1,0 +1,4 @@
+/// <summary>
+/// The kind of an item.
+/// </summary>
+public enum ItemClass { none }

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+/// <summary>
+/// Sends functionCall to receiver when its object is clicked.
+/// </summary>
+public class OnMouseClick : MonoBehaviour {
+	public Transform receiver;
+	public string functionCall;
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+/// <summary>
+/// The logo drawn over a screenshot while the interface is hidden.
+/// </summary>
+public class ScreenLogo : MonoBehaviour {
+}
