@@ -34,7 +34,7 @@ public class Commands {
             case "key": Host.Press(Key(w[1])); Host.Frame(); break;
             case "hold": Host.Hold(Key(w[1])); break;
             case "release": Host.Release(Key(w[1])); break;
-            case "axis": Host.SetAxis(w[1], Number(w[2])); break;
+            case "axis": Host.SetAxis(string.Join(" ", w, 1, w.Length - 2), Number(w[w.Length - 1])); break;
             case "mouse": Host.mousePosition = new Vector3(Number(w[1]), Number(w[2]), 0); break;
             case "click": UICamera.Click(Find(w[1])); break;
             case "hover": UICamera.Hover(Find(w[1])); break;

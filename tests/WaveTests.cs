@@ -1,0 +1,264 @@
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+
+public class WaveTests {
+    static MobSpawner Spawner() { return Play.Get<MobSpawner>("MobMaster"); }
+    static Objectives Goals() { return Play.Get<Objectives>("TownCenter"); }
+
+    static int LiveWeight() {
+        int weight = 0;
+        foreach (Health h in Host.FindPath("Mobs").GetComponentsInChildren<Health>()) {
+            if (!h.isDead) weight += h.name.StartsWith("Goblin") ? 1 : h.name.StartsWith("Orc") ? 3 : 5;
+        }
+        return weight;
+    }
+
+    // Ends the running wave at the spawner's next once-a-second tick.
+    static void EndWave(MobSpawner s) {
+        s.SetNextWaveTime(Time.time - s.waveDuration - 1);
+        Host.Run(1.1f);
+    }
+
+    static void SetObjectives(params Objectives.ObjectiveItem.Actions[] actions) {
+        Objectives o = Goals();
+        o.objectiveList = new List<Objectives.ObjectiveItem>();
+        foreach (Objectives.ObjectiveItem.Actions a in actions) {
+            Objectives.ObjectiveItem item = new Objectives.ObjectiveItem();
+            item.title = a.ToString();
+            item.action = a;
+            item.amount = 1;
+            o.objectiveList.Add(item);
+        }
+    }
+
+    [Fact]
+    public void WaveSpawnsToItsBudgetAndKillsFreeWeightAndPayCoins() {
+        Play.Scene("village");
+        MobSpawner s = Spawner();
+        TownCenter town = Play.Get<TownCenter>("TownCenter");
+        Host.Frame();
+        s.SpawnNow();
+        Host.Run(1.1f);
+        Assert.True(TownCenter.isUnderAttack);
+        // Only the goblins (weight 1) qualify during the first wave: five of them fill the budget of 5.
+        Assert.Equal(5, s.MobCount);
+        Assert.Equal(5, LiveWeight());
+        int coins = town.coins;
+        s.KillAllMobs();
+        Assert.Equal(0, s.MobCount);
+        Assert.Equal(coins + 5 * 5, town.coins);
+        Host.Run(2.1f);
+        Assert.Equal(5, s.MobCount);
+    }
+
+    [Fact]
+    public void BudgetGrowsEachWaveAndLaterMobsJoin() {
+        Play.Scene("village");
+        MobSpawner s = Spawner();
+        Host.Frame();
+        s.SpawnNow();
+        Host.Run(1.1f);
+        EndWave(s);
+        Assert.Equal(1, s.wave);
+        Assert.Equal(8, s.maxWaveWeightValue);
+        s.SpawnNow();
+        Host.Run(2.1f);
+        // The five goblins left from the first wave count against the new budget of 8.
+        Assert.Equal(8, LiveWeight());
+    }
+
+    [Fact]
+    public void SpawnerStopPausesAtItsWaveCountUntilEnabled() {
+        Play.Scene("village");
+        MobSpawner s = Spawner();
+        SetObjectives(Objectives.ObjectiveItem.Actions.spawnerStop, Objectives.ObjectiveItem.Actions.none);
+        Host.Frame();
+        s.SpawnNow();
+        Host.Run(1.1f);
+        EndWave(s);
+        Assert.False(s.isEnabled);
+        Host.Run(1.1f);
+        Assert.Equal(1, Goals().currentID);
+        s.SetNextWaveTime(Time.time);
+        Host.Run(3);
+        Assert.False(s.IsSpawning);
+        // Spawning resumes where it paused, which sets the next wave startDelay away.
+        s.Enable();
+        Host.Run(1.1f);
+        s.SetNextWaveTime(Time.time);
+        Host.Run(2.1f);
+        Assert.True(s.IsSpawning);
+    }
+
+    [Fact]
+    public void MobsLevelUpOnlyFromWaveThreeOrInChallengeMode() {
+        Play.Scene("village");
+        MobSpawner s = Spawner();
+        s.maxWaveWeightValue = 200;
+        Host.Frame();
+        s.SpawnNow();
+        Host.Run(1.1f);
+        foreach (AIMind m in Host.FindPath("Mobs").GetComponentsInChildren<AIMind>()) Assert.Equal(1, m.myLevel);
+
+        CampaignMap.gameMode = CampaignMap.GameMode.Challenge;
+        try {
+            Play.Scene("village");
+            s = Spawner();
+            s.maxWaveWeightValue = 200;
+            Host.Frame();
+            s.SpawnNow();
+            // One goblin a frame.
+            Host.Run(4.5f);
+        } finally {
+            CampaignMap.gameMode = CampaignMap.GameMode.Normal;
+        }
+        int[] levels = new int[6];
+        foreach (AIMind m in Host.FindPath("Mobs").GetComponentsInChildren<AIMind>()) levels[m.myLevel]++;
+        // At wave 0 a roll above 0.90 gives level 5 (10%), otherwise one above 0.80 gives 2 or 3 (18%).
+        Assert.Equal(0, levels[4]);
+        Assert.InRange(levels[5], 7, 35);
+        Assert.InRange(levels[2] + levels[3], 18, 56);
+        Assert.True(levels[2] > 0 && levels[3] > 0);
+    }
+
+    [Fact]
+    public void ObjectivesCompleteByTheirActionsAndFlagTheList() {
+        Play.Scene("village");
+        MobSpawner s = Spawner();
+        Objectives o = Goals();
+        PlayerMaster player = Play.Get<PlayerMaster>("Player");
+        SetObjectives(Objectives.ObjectiveItem.Actions.none, Objectives.ObjectiveItem.Actions.kegKills,
+            Objectives.ObjectiveItem.Actions.waves, Objectives.ObjectiveItem.Actions.none);
+        player.kegKills = 5;
+        Host.Run(2);
+        Assert.Equal(0, o.currentID);
+        Assert.False(o.isListChanged);
+
+        // Marking one ahead of the current one does not move current.
+        o.CompleteObjective(3);
+        Assert.Equal(0, o.currentID);
+        o.CompleteObjective(0);
+        Assert.Equal(1, o.currentID);
+        Assert.True(o.isListChanged);
+        UICamera.Click(Host.FindPath("HUD/ObjectiveButton"));
+        Assert.False(o.isListChanged);
+        Assert.Contains("[00FF00]none[-]\n[FFFF00]kegKills[-]", Host.FindPath("Windows/ObjectiveList/List").GetComponent<UILabel>().text);
+
+        // Keg kills count from when the objective began.
+        Host.Run(1.1f);
+        Assert.Equal(1, o.currentID);
+        player.kegKills = 6;
+        Host.Run(1.1f);
+        Assert.Equal(2, o.currentID);
+
+        s.SpawnNow();
+        Host.Run(1.1f);
+        EndWave(s);
+        Host.Run(1.1f);
+        // The wave objective completes, and current skips the one already complete: all are done.
+        Assert.True(o.isAllCompleted);
+        Assert.True(TownCenter.hasWon);
+    }
+
+    [Fact]
+    public void LastObjectiveShowsVictoryWhoseButtonsContinueOrLeave() {
+        Play.Scene("village");
+        Objectives o = Goals();
+        Host.Run(1);
+        Spawner().Disable();
+        for (int i = 0; i < 6; i++) o.CompleteObjective(i);
+        Host.Run(1);
+        GameObject window = Host.FindPath("Windows/VictoryWindow");
+        Assert.False(window.activeSelf);
+        o.CompleteObjective(6);
+        Assert.True(window.activeSelf);
+        Assert.Equal("0", Host.FindPath("Windows/VictoryWindow/Waves").GetComponent<UILabel>().text);
+        Assert.Matches("^0:00:0[12]$", Host.FindPath("Windows/VictoryWindow/Time").GetComponent<UILabel>().text);
+
+        UICamera.Click(Host.FindPath("Windows/VictoryWindow/EndlessButton"));
+        Assert.False(window.activeSelf);
+        Assert.True(Spawner().isEnabled);
+
+        window.SetActive(true);
+        UICamera.Click(Host.FindPath("Windows/VictoryWindow/MainMenuButton"));
+        Host.Run(0.1f);
+        Assert.Equal("main-menu", Application.loadedLevelName);
+    }
+
+    [Fact]
+    public void TutorialWithoutTipsKillsTheStartMobAndGivesCoinsAndKegs() {
+        Play.Scene("village");
+        TownCenter town = Play.Get<TownCenter>("TownCenter");
+        PlayerMaster player = Play.Get<PlayerMaster>("Player");
+        Health mob = Play.Get<Health>("StartMob");
+        Host.Frame();
+        Assert.True(Host.FindPath("Center/AskForTips").activeSelf);
+        int coins = town.coins;
+        UICamera.Click(Host.FindPath("Center/AskForTips/NoButton"));
+        Host.Run(0.6f);
+        Assert.True(mob.isDead);
+        Assert.False(Host.FindPath("Center/AskForTips").activeSelf);
+        Assert.True(town.coins >= coins + 1500);
+        Assert.Equal(4, player.KegAmmo);
+    }
+
+    [Fact]
+    public void KegKillCameraZoomsOnTheLastKillThenFollowsThePlayer() {
+        Play.Scene("village");
+        Objectives o = Goals();
+        PlayerMaster player = Play.Get<PlayerMaster>("Player");
+        FollowTrackingCamera cam = Camera.main.GetComponent<FollowTrackingCamera>();
+        Host.Frame();
+        for (int i = 0; i < 6; i++) o.CompleteObjective(i);
+        // Half a second away from the objectives' once-a-second check, which would end the
+        // objective before the kill camera starts.
+        Host.Run(1.5f);
+        player.kegKills += 3;
+        Host.Run(0.1f);
+        Assert.Equal("killcam-temp", cam.target.name);
+        Assert.True(Host.FindPath("HUD/KegKillCam").activeSelf);
+        // Two seconds at a time scale of 0.2, then the way back to normal time.
+        Host.Run(14);
+        Assert.Equal(player.transform, cam.target);
+        Assert.False(Host.FindPath("HUD/KegKillCam").activeSelf);
+        Assert.Equal(1f, Time.timeScale);
+        Assert.True(Host.FindPath("Windows/VictoryWindow").activeSelf);
+    }
+
+    [Fact]
+    public void CameraZoomsWithTheWheelAndTogglesTheMapCamera() {
+        Play.Scene("village");
+        FollowTrackingCamera cam = Camera.main.GetComponent<FollowTrackingCamera>();
+        Host.Frame();
+        Vector3 far = cam.transform.position - cam.target.position;
+        Host.SetAxis("Mouse ScrollWheel", 1);
+        Host.Frame();
+        Host.SetAxis("Mouse ScrollWheel", 0);
+        Assert.True(cam.hasZoomed);
+        Assert.True((cam.transform.position - cam.target.position).magnitude < far.magnitude);
+        Assert.False(cam.ToggleMapCamera());
+        Assert.True(Host.FindPath("MapShotCamera").activeSelf);
+        Assert.True(cam.ToggleMapCamera());
+    }
+
+    [Fact]
+    public void AchievementsCompleteFromPlayAndStayInPlayerPrefs() {
+        Play.Scene("village");
+        AchievementMaster.ResetAll();
+        Host.Frame();
+        Play.Get<TownCenter>("TownCenter").coins += 10000;
+        Host.Run(2.1f);
+        Assert.True(AchievementMaster.FindAchievement("Ebenezer Scrooge").isComplete);
+
+        Play.Scene("main-menu");
+        Host.Frame();
+        Assert.True(AchievementMaster.FindAchievement("Ebenezer Scrooge").isComplete);
+        Assert.Equal(Color.white, Host.FindPath("AchievementsWindow/Table/Ebenezer Scrooge/Icon").GetComponent<UISprite>().color);
+        Assert.NotEqual(Color.white, Host.FindPath("AchievementsWindow/Table/Indecisive/Icon").GetComponent<UISprite>().color);
+
+        AchievementMaster.ResetAll();
+        Play.Scene("main-menu");
+        Assert.False(AchievementMaster.FindAchievement("Ebenezer Scrooge").isComplete);
+    }
+}
