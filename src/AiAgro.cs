@@ -54,9 +54,10 @@ public class AiAgro : MonoBehaviour
 				if(!inRangeList.Contains(other.gameObject))
 				{
 					inRangeList.Add(other.gameObject);
-					notifyGO.SendMessage("OnAgro", other.gameObject);
-					// purgeCheck keeps a single purge loop running per instance.
+					// purgeCheck keeps a single purge loop running per instance. It starts before
+					// OnAgro, which may switch this object off.
 					if(!purgeCheck) StartCoroutine(PurgeInRangeList());
+					notifyGO.SendMessage("OnAgro", other.gameObject);
 				}
 
 				break;
@@ -66,6 +67,8 @@ public class AiAgro : MonoBehaviour
 
 	private void OnTriggerExit(Collider other)
 	{
+		// A listed object leaving tells notifyGO (AiToon drops its target).
+		if(inRangeList.Contains(other.gameObject)) notifyGO.SendMessage("OnAgroExit", other.gameObject, SendMessageOptions.DontRequireReceiver);
 		if(inRangeList.Contains(other.gameObject)) inRangeList.Remove(other.gameObject);
 	}
 
