@@ -1,7 +1,8 @@
 using UnityEngine;
 
 // The arena: one enemy of each controller with a villager target, a frost area, a projectile, an area
-// hit and an archer's arrow. Its own parts lie within x -32..22, z -4..25; the wave-mob kinds go elsewhere.
+// hit and an archer's arrow. They (and the area hit's reach) lie within x -32..26, z -12..26; the wave-mob
+// kinds belong outside that.
 public static partial class Scenes {
 
     static partial void RegisterArena() {
