@@ -60,11 +60,25 @@ public static partial class Scenes {
 
     static GameObject VillagerPrefab() {
         GameObject v = Kit.Obj("Villager", null, "Villager", "Agents");
-        v.AddComponent<Health>();
+        v.AddComponent<Health>().regenRate = 1;
         v.AddComponent<NavMeshAgent>();
         v.AddComponent<AIMind>();
         Kit.Box(v, 1, 2, 1).center = new Vector3(0, 1, 0);
         v.AddComponent<Rigidbody>().isKinematic = true;
+        GameObject agro = Kit.Obj("Agro", v);
+        Kit.Sphere(agro, 8, true);
+        agro.AddComponent<AiAgro>().tags = new string[] { "Enemy" };
+        // The meshes RandomVillager picks from, by name.
+        foreach (string mesh in new string[] { "villager_male_body", "villager_female_body", "villager_beard", "villager_hat",
+                "villager_hairB", "villager_boot", "villager_ponnytail", "villager_female_hair",
+                "villager_club", "villager_spear", "villager_axe", "villager_sword" }) {
+            Kit.Art(Kit.Obj(mesh, v));
+        }
+        RandomVillager dress = v.AddComponent<RandomVillager>();
+        dress.weapon = WeaponType.random;
+        dress.maleBodyMats = new Material[] { new Material("villager_body_02"), new Material("villager_body_04") };
+        dress.femaleBodyMats = new Material[] { new Material("villager_body_03"), new Material("villager_body_07") };
+        dress.equipmentMats = new Material[] { new Material("villager_equipment_01"), new Material("villager_equipment_02") };
         Host.MakePrefab(v);
         return v;
     }

@@ -98,7 +98,8 @@ namespace UnityEngine {
             }
             Vector3 dir = to / dist;
             Vector3 step = dir * Math.Min(speed * dt, dist);
-            tr.position = pos + step;
+            // The last step lands on the destination itself, so remainingDistance is then 0.
+            tr.position = speed * dt >= dist ? new Vector3(target.x, pos.y, target.z) : pos + step;
             moved = step / dt;
             // Turn toward the motion about the vertical axis at angularSpeed degrees per second.
             Vector3 fwd = tr.forward;

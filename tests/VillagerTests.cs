@@ -1,0 +1,147 @@
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+
+public class VillagerTests {
+
+    static List<AIMind> Villagers() {
+        List<AIMind> list = new List<AIMind>();
+        foreach (Transform t in Host.FindPath("Villagers").transform) list.Add(t.GetComponent<AIMind>());
+        return list;
+    }
+
+    static List<GameObject> Critters() {
+        List<GameObject> list = new List<GameObject>();
+        foreach (Transform t in Host.FindPath("Critters").transform)
+            if (t.GetComponent<AIAnimal>() != null) list.Add(t.gameObject);
+        return list;
+    }
+
+    // A critter brought next to a villager, as a target that does not fight back.
+    static GameObject CritterBeside(AIMind villager, float distance) {
+        GameObject critter = Critters()[0];
+        critter.transform.position = villager.transform.position + new Vector3(distance, 0, 0);
+        critter.GetComponent<NavMeshAgent>().enabled = false;
+        return critter;
+    }
+
+    [Fact]
+    public void VillagersAreDressedByRandomVillager() {
+        Play.Scene("village");
+        Host.Run(1);
+        foreach (AIMind v in Villagers()) {
+            Assert.Null(v.GetComponent<RandomVillager>());
+            bool male = v.name == "villager-male";
+            Assert.True(male || v.name == "villager-female", v.name);
+            Assert.True(v.transform.Find(male ? "villager_male_body" : "villager_female_body").gameObject.activeSelf);
+            Assert.False(v.transform.Find(male ? "villager_female_body" : "villager_male_body").gameObject.activeSelf);
+            Assert.False(string.IsNullOrEmpty(v.myName));
+            Assert.InRange(v.courage, 0.5f, 0.8f);
+            // No building gives villager weapons yet, so they go unarmed.
+            Assert.Equal(WeaponType.punch, v.myWeapon);
+        }
+    }
+
+    [Fact]
+    public void VillagersRoamAndOneWorksAtTheBuiltZone() {
+        Play.Scene("village");
+        WorkZone zone = Play.Get<WorkZone>("TownCenter/Lumberyard/WorkZone");
+        // The first idle villager walks there (half speed, at most ~25 s) and works for 30 s.
+        Host.Run(30);
+        Assert.True(zone.InUse);
+        List<AIMind> workers = Villagers().FindAll(v => v.myState == AIMind.State.work);
+        Assert.Single(workers);
+        Assert.True(Vector3.Distance(workers[0].transform.position, zone.standPoint) < 0.5f);
+        Assert.Contains(Villagers(), v => v.myState == AIMind.State.roam || v.myState == AIMind.State.idle);
+    }
+
+    [Fact]
+    public void VillagerKillsACritterThatComesNearAndCountsItUnderItsCleanName() {
+        Play.Scene("village");
+        Host.Run(3);
+        AIMind villager = Villagers()[0];
+        GameObject critter = CritterBeside(villager, 4);
+        string kind = critter.name.Replace("(Clone)", "");
+        int kills = AIMind.killStats[kind];
+        Host.Run(15);
+        Assert.True(critter.GetComponent<Health>().isDead);
+        Assert.Equal(kills + 1, AIMind.killStats[kind]);
+        Assert.NotEqual(AIMind.State.attack, villager.myState);
+    }
+
+    [Fact]
+    public void CritterKilledByAVillagerPaysItsCoinsSinksAndIsReplaced() {
+        Play.Scene("village");
+        Host.Run(3);
+        Assert.Equal(4, Critters().Count);
+        GameObject critter = Critters()[0];
+        Hit hit = new Hit(1000);
+        hit.source = Villagers()[0].gameObject;
+        int coins = TownCenter.Instance.coins;
+        critter.SendMessage("OnDamage", hit);
+        Assert.Equal(coins + critter.GetComponent<AIMind>().coinValue, TownCenter.Instance.coins);
+        float y = critter.transform.position.y;
+        Host.Run(7);
+        Assert.True(critter.transform.position.y < y);
+        Host.Run(4);
+        Assert.True(critter == null);
+        Host.Run(60);
+        Assert.Equal(4, Critters().Count);
+    }
+
+    [Fact]
+    public void HurtVillagerCallsForHelpAndRunsHomeOnceHurtPastItsCourage() {
+        Play.Scene("village");
+        Host.Run(11);
+        AIMind villager = Villagers()[0];
+        villager.courage = 0.5f;
+        GameObject critter = CritterBeside(villager, 1);
+        Hit hit = new Hit(40);
+        hit.source = critter;
+        villager.SendMessage("OnDamage", hit);
+        // 60% health is within its courage: it stays, and the others come to help.
+        Assert.NotEqual(AIMind.State.flee, villager.myState);
+        Assert.Contains(Villagers(), v => v != villager && v.myState == AIMind.State.move);
+        villager.SendMessage("OnDamage", hit);
+        Assert.Equal(AIMind.State.flee, villager.myState);
+        villager.SendMessage("OnAgro", critter);
+        Assert.Equal(AIMind.State.flee, villager.myState);
+        Assert.Equal(villager.homePosition, villager.GetComponent<NavMeshAgent>().destination);
+    }
+
+    [Fact]
+    public void BowShootsOneArrowAShotFromRangeThenFallsBackToMelee() {
+        Play.Scene("village");
+        Host.Run(3);
+        AIMind villager = Villagers()[0];
+        villager.SendMessage("GiveBow");
+        Assert.True(villager.hasBow);
+        villager.arrowCount = 1;
+        // Out of the others' way, so only this villager fights.
+        villager.transform.position = new Vector3(25, 0, -30);
+        GameObject critter = CritterBeside(villager, 8);
+        Health health = critter.GetComponent<Health>();
+        villager.SendMessage("OnAgro", critter);
+        Host.Frame();
+        Assert.Equal(0, villager.arrowCount);
+        Assert.Equal(health.max - 5, health.current);
+        Assert.True(Vector3.Distance(villager.transform.position, critter.transform.position) > 7);
+        Host.Run(2.98f);
+        Assert.True(Vector3.Distance(villager.transform.position, critter.transform.position) <= 2);
+        Assert.True(health.current < health.max - 5);
+    }
+
+    [Fact]
+    public void LevelRaisesMaxHealthByATenthOfTheBasePerLevelAndHeals() {
+        Play.Scene("village");
+        Host.Run(1);
+        AIMind villager = Villagers()[0];
+        Health health = villager.GetComponent<Health>();
+        health.current = 10;
+        villager.SetLevel(3);
+        villager.SetLevel(5);
+        Assert.Equal(5, villager.myLevel);
+        Assert.Equal(150, health.max);
+        Assert.Equal(150, health.current);
+    }
+}
