@@ -3,12 +3,12 @@ using UnityEngine;
 // Goblins, orcs and trolls: prefabs dressed by their randomizers and driven by AIMind.
 public static partial class Scenes {
 
+    // One of each, south of the arena's other fights.
     static partial void ArenaMobs(GameObject arena) {
         GameObject[] mobs = { GoblinPrefab(), OrcPrefab(), TrollPrefab() };
         for (int i = 0; i < mobs.Length; i++) {
-            Vector3 at = arena.transform.position + new Vector3(-6 + 6 * i, 0, 12);
-            GameObject mob = Object.Instantiate(mobs[i], at, Quaternion.identity) as GameObject;
-            mob.transform.parent = arena.transform;
+            Vector3 at = new Vector3(arena.transform.position.x - 6 + 6 * i, 0, arena.transform.position.z - 40);
+            Object.Instantiate(mobs[i], at, Quaternion.identity);
         }
     }
 
