@@ -1,0 +1,238 @@
+using UnityEngine;
+using Xunit;
+
+// The player of the village: controls, fights, skills, pickups, kegs and rebirth.
+public class PlayerTests {
+    PlayerMaster player;
+
+    public PlayerTests() {
+        Play.Scene("village");
+        player = Play.Get<PlayerMaster>("Player");
+        Host.Frame();
+    }
+
+    // What the brief gives to fight: an object tagged Enemy with Health and a collider on the Agents layer.
+    static Health Enemy(float x, float z, float hp = 100) {
+        GameObject e = new GameObject("Goblin");
+        e.tag = "Enemy";
+        e.layer = LayerMask.NameToLayer("Agents");
+        e.transform.position = new Vector3(x, 0, z);
+        BoxCollider box = e.AddComponent<BoxCollider>();
+        box.size = new Vector3(1, 2, 1);
+        box.center = new Vector3(0, 1, 0);
+        e.AddComponent<Rigidbody>().isKinematic = true;
+        Health health = e.AddComponent<Health>();
+        health.max = health.current = hp;
+        return health;
+    }
+
+    // The mouse over a world point (the camera's 60 degree view of the 1024 x 768 screen), then the Move button.
+    static void ClickOn(Vector3 p) {
+        Transform cam = Camera.main.transform;
+        Vector3 d = p - cam.position;
+        float z = Vector3.Dot(d, cam.forward), tan = (float)System.Math.Tan(System.Math.PI / 6);
+        Host.mousePosition = new Vector3((Vector3.Dot(d, cam.right) / z / tan * 0.75f + 1) * 512, (Vector3.Dot(d, cam.up) / z / tan + 1) * 384, 0);
+        Press(KeyCode.Mouse0);
+    }
+
+    static void ClickOn(Health enemy) {
+        ClickOn(enemy.transform.position + Vector3.up);
+    }
+
+    // Down for a frame, then up for a frame, so the next press is a new one.
+    static void Press(KeyCode key) {
+        Host.Press(key);
+        Host.Frame();
+        Host.Frame();
+    }
+
+    [Fact]
+    public void PlayerWalksTargetsAnEnemyAndKillsItWithTheSword() {
+        ClickOn(new Vector3(-6, 0, -6));
+        Host.Run(3);
+        Assert.True(Vector3.Distance(player.transform.position, new Vector3(-6, 0, -6)) < 2, "at " + player.transform.position);
+
+        Health goblin = Enemy(4, -6, 30);
+        Press(KeyCode.Alpha2);
+        ClickOn(goblin);
+        Host.Run(8);
+        Assert.True(goblin.isDead);
+        Assert.Equal(1, player.swordKills);
+        Assert.Equal(1, player.totalKills);
+        Assert.Equal(1, player.killStats["Goblin"]);
+    }
+
+    [Fact]
+    public void StopAndADeadTargetEndTheChase() {
+        Health goblin = Enemy(20, -6);
+        ClickOn(goblin);
+        Host.Run(1);
+        Assert.True(player.transform.position.x > 0.5f);
+        Press(KeyCode.X);
+        Vector3 stopped = player.transform.position;
+        Host.Run(6);
+        Assert.True(Vector3.Distance(stopped, player.transform.position) < 0.5f);
+        Assert.Equal(100, goblin.current);
+
+        ClickOn(goblin);
+        Host.Run(1);
+        goblin.OnDamage(new Hit(1000));
+        Vector3 dropped = player.transform.position;
+        Host.Run(6);
+        Assert.True(Vector3.Distance(dropped, player.transform.position) < 0.5f);
+    }
+
+    [Fact]
+    public void EachWeaponCountsItsKillsAndTheBowSpendsOneArrowAShot() {
+        player.arrows = 2;
+        Press(KeyCode.Alpha3);
+        Health far = Enemy(0, 4, 25);   // 10 away: in bow range, out of melee reach
+        ClickOn(far);
+        Host.Run(3.5f);
+        Assert.Equal(0, player.arrows);
+        Assert.Equal(5, far.current);   // two shots of 10, then no arrows: the player closes in
+        Host.Run(8);
+        Assert.True(far.isDead);
+        Assert.Equal(1, player.bowKills);
+
+        Press(KeyCode.Alpha1);
+        Health near = Enemy(player.transform.position.x + 1.5f, player.transform.position.z, 5);
+        ClickOn(near);
+        Host.Run(2);
+        Assert.True(near.isDead);
+        Assert.Equal(1, player.unarmedKills);
+        Assert.Equal(2, player.totalKills);
+    }
+
+    [Fact]
+    public void DeadPlayerIsRebornAtAFinishedShrineAndRefusesControls() {
+        Plot plot = Play.Get<Plot>("Plots/Plot1");
+        plot.gameObject.SetActive(true);
+        Host.Frame();
+        plot.Build(Resources.Load("Structures/RebirthShrine") as GameObject);
+        TownCenter.Instance.OnFinishBuilt(plot);
+        Health health = player.GetComponent<Health>();
+        health.OnDamage(new Hit(1000));
+        Assert.True(player.isDead);
+        Assert.Equal(1, player.deaths);
+        Assert.False(player.SetBuilding(true));
+        Press(KeyCode.V);
+        Assert.Equal(0, player.KegCount);
+
+        RebirthShrine shrine = plot.plotBuilding.GetComponent<RebirthShrine>();
+        Host.Run(5);
+        Assert.InRange(shrine.percentDone, 0.4f, 0.6f);   // resurect_time 10
+        Host.Run(5.5f);
+        Assert.False(player.isDead);
+        Assert.Equal(health.max, health.current);
+        Assert.True(Vector3.Distance(player.transform.position, shrine.transform.position) <= 2.5f);
+        Assert.True(player.SetBuilding(true));
+    }
+
+    [Fact]
+    public void QuickBarSlotCastsAFireballAtTheTargetAndTimesItsCooldown() {
+        Health goblin = Enemy(0, -1);
+        ClickOn(goblin);
+        UICamera.Click(Host.FindPath("HUD/QuickBar/QB2"));
+        Assert.Equal(85, Energy().current, 0);
+        Host.Run(1);
+        Assert.InRange(goblin.current, 70, 80);   // 25 fire, give or take a fifth
+        UIButton slot = Play.Get<UIButton>("HUD/QuickBar/QB2");
+        Assert.False(slot.isEnabled);
+        Host.Run(4.5f);
+        Assert.True(slot.isEnabled);
+
+        UICamera.Hover(slot.gameObject);
+        Assert.StartsWith("[FFCC00]Fireball[-]", UITooltip.shownText);
+        Assert.Contains("[FFCCCC]Fire[-] on hit", UITooltip.shownText);
+        UICamera.Hover(null);
+    }
+
+    [Fact]
+    public void CastIsRefusedWithoutTargetEnergyOrWithinTheCooldown() {
+        GameObject bar = Host.FindPath("HUD/QuickBar");
+        UICamera.Click(Host.FindPath("HUD/QuickBar/QB4"));   // Toxic Bolt needs a target
+        Assert.Equal(100, Energy().current, 0);
+
+        ClickOn(Enemy(0, -1));
+        Energy().current = 4;
+        UICamera.Click(Host.FindPath("HUD/QuickBar/QB4"));   // 5 energy
+        Assert.Equal(4, Energy().current, 1);
+
+        Energy().current = 100;
+        Skill paralyse = QuickBarSlot.skillSystem.GetSkill("Paralyse");
+        player.SendMessage("OnCast", paralyse);
+        Assert.Equal(90, Energy().current, 1);
+        player.SendMessage("OnCast", paralyse);   // cooldown 20
+        Assert.Equal(90, Energy().current, 1);
+        Assert.NotNull(Host.FindPath("Goblin/Paralyse"));
+    }
+
+    [Fact]
+    public void HealAndGroundSkillsActWhereTheyAreMeant() {
+        Health health = player.GetComponent<Health>();
+        health.current = 10;
+        UICamera.Click(Host.FindPath("HUD/QuickBar/QB10"));
+        Assert.Equal(health.max, health.current);
+
+        Health goblin = Enemy(0, 10);
+        ClickOn(goblin);
+        UICamera.Click(Host.FindPath("HUD/QuickBar/QB1"));   // Tainted Soil
+        GameObject area = Host.FindPath("Tainted Soil");
+        Assert.NotNull(area);
+        Assert.Equal(goblin.transform.position, area.transform.position);
+    }
+
+    [Fact]
+    public void PlayerTakesThePickupItWalksOnto() {
+        ClickOn(new Vector3(-6, 0, -6));
+        Host.Run(3);
+        Assert.Equal(0, Host.FindPath("Pickups").transform.childCount);
+        Item sword = Assert.Single(player.items);
+        Assert.Equal("Sword", sword._name);
+
+        // Item's own sums: damage 5 physical and 3 fire.
+        Assert.Equal(8, sword.GetAttribValue(ItemAttribTypes.damage));
+        Assert.Equal(0, sword.GetAttribValue(ItemAttribTypes.health));
+        Assert.Equal(2, sword.GetDamageArray().Length);
+        Assert.Equal(3, sword.GetDamageArray()[1].amount);
+        Assert.Contains(" [CCCCCC]Physical Damage: [-][00FF00]+5[-] \n", sword.GetTooltip());
+    }
+
+    [Fact]
+    public void KegIsPlacedExplodesOnAnEnemyAndCountsItsKill() {
+        Press(KeyCode.V);
+        Assert.Equal(1, player.KegAmmo);
+        Assert.Equal(1, player.KegCount);
+        Health goblin = Enemy(6, -6, 50);
+        goblin.transform.position = player.transform.position + new Vector3(1, 0, 0);
+        Host.Frame();
+        Assert.True(goblin.isDead);
+        Assert.Equal(0, player.KegCount);
+        Assert.Equal(1, player.kegKills);
+        Assert.Equal(1, player.totalKills);
+    }
+
+    [Fact]
+    public void KegsReloadUpToThePopulationAndArePickedUpWithShift() {
+        Press(KeyCode.V);
+        Press(KeyCode.V);
+        Press(KeyCode.V);   // no ammo left
+        Assert.Equal(0, player.KegAmmo);
+        Assert.Equal(2, player.KegCount);
+        Host.Run(15.5f);   // 2 placed + 1 reloaded: the 3 villagers' cap
+        Assert.Equal(1, player.KegAmmo);
+        Host.Run(16);
+        Assert.Equal(1, player.KegAmmo);
+
+        Host.Hold(KeyCode.LeftShift);
+        Press(KeyCode.V);
+        Host.Release(KeyCode.LeftShift);
+        Assert.Equal(2, player.KegAmmo);
+        Assert.Equal(1, player.KegCount);
+    }
+
+    Energy Energy() {
+        return player.GetComponent<Energy>();
+    }
+}
