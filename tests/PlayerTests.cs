@@ -230,6 +230,17 @@ public class PlayerTests {
         Host.Release(KeyCode.LeftShift);
         Assert.Equal(2, player.KegAmmo);
         Assert.Equal(1, player.KegCount);
+
+        player.KegAmmo = 0;
+        TownCenter.Instance.WaveEnd();   // refilled up to the population
+        Assert.Equal(2, player.KegAmmo);
+    }
+
+    [Fact]
+    public void WaveStartLeavesBuildMode() {
+        Assert.True(player.SetBuilding(true));
+        TownCenter.Instance.WaveStart();
+        Assert.Equal(PlayerMaster.State.idle, player.myState);
     }
 
     Energy Energy() {

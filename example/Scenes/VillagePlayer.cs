@@ -37,6 +37,10 @@ public static partial class Scenes {
             Kit.Obj("Foreground", slot, null, "NGUI").AddComponent<UISprite>();
         }
         master.quickBar = bar;
+        GameObject tooltip = Kit.Obj("Tooltip", hud, null, "NGUI");
+        GameObject label = Kit.Obj("Label", tooltip, null, "NGUI");
+        tooltip.AddComponent<UITooltip>().text = label.AddComponent<UILabel>();
+        label.SetActive(false);
 
         // A secret to find: a sword lying outside the town.
         GameObject pickup = Kit.Obj("Pickup", Kit.Obj("Pickups"), -6, 0, -6);
