@@ -22,6 +22,7 @@ public class Building : MonoBehaviour {
 	public List<BuildingAttribute> attributes = new List<BuildingAttribute>();
 	public bool isInUse = false;
 	public Plot plot;
+	public GameObject[] lights = new GameObject[0];
 
 	public Vector3 position {
 		get { return transform.position; }
@@ -40,8 +41,30 @@ public class Building : MonoBehaviour {
 	}
 
 	public void EnableLights(bool on) {
+		foreach (GameObject light in lights)
+			light.SetActive(on);
 	}
 
 	public void EnableEmitters(bool on) {
+		foreach (ParticleEmitter emitter in GetComponentsInChildren<ParticleEmitter>(true))
+			emitter.emit = on;
+	}
+
+	/// <summary>
+	/// Sent by OnMouseClick: shows this building in the upgrade window when no other window is open.
+	/// </summary>
+	void Upgrade() {
+		if (WindowManager.Instance.GetWindowCount() > 0)
+			return;
+		GameObject window = Recursive.Find("Windows", "UpgradeWindow");
+		window.SetActive(true);
+		window.GetComponent<UpgradeWindow>().UpgradeBuilding(this);
+	}
+
+	/// <summary>
+	/// A foe killed by this structure counts in the "Structures" row of the victory screen.
+	/// </summary>
+	void OnKilledTarget(GameObject target) {
+		killCount++;
 	}
 }

@@ -10,5 +10,24 @@ public class ConfirmWindow : MonoBehaviour {
 	public string confirmFunc;
 
 	public void Show() {
+		gameObject.SetActive(true);
+		Search.FindTransform(transform, "Title").GetComponent<UILabel>().text = title;
+		Search.FindTransform(transform, "Message").GetComponent<UILabel>().text = message;
+		WindowManager.Instance.Open(gameObject);
+	}
+
+	/// <summary>
+	/// The confirm button: the window closes, then the receiver is called.
+	/// </summary>
+	void OnConfirm() {
+		WindowManager.Instance.Close(gameObject);
+		receiver.SendMessage(confirmFunc);
+	}
+
+	/// <summary>
+	/// The cancel button.
+	/// </summary>
+	void OnCancel() {
+		WindowManager.Instance.Close(gameObject);
 	}
 }

@@ -6,4 +6,8 @@ using UnityEngine;
 public class OnMouseClick : MonoBehaviour {
 	public Transform receiver;
 	public string functionCall;
+
+	void OnMouseUp() {
+		receiver.SendMessage(functionCall);
+	}
 }

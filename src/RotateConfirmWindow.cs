@@ -63,9 +63,10 @@ public class RotateConfirmWindow : MonoBehaviour
 
     public void CloseWindow()
     {
+        // Cleared first, so the OnDisable that closing runs does not call OnFinish a second time.
+        isEnabled = false;
         WindowManager.Instance.Close(gameObject);
         gameObject.SetActive(false);
-        isEnabled = false;
     }
 
     /// <summary>

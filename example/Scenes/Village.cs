@@ -19,10 +19,13 @@ public static partial class Scenes {
         // Plots come first, so ShowPlots has started (and hidden its plots) before the town spawns villagers.
         GameObject plots = Kit.Obj("Plots");
         plots.AddComponent<ShowPlots>();
-        for (int i = 0; i < 3; i++) {
-            GameObject p = Kit.Obj("Plot" + (i + 1), plots, -12 + 12 * i, 0, 12);
+        // Five small plots that open as the town grows, and a wall plot.
+        int[] requirePopulation = { 0, 0, 2, 3, 5, 0 };
+        for (int i = 0; i < requirePopulation.Length; i++) {
+            GameObject p = Kit.Obj(i < 5 ? "Plot" + (i + 1) : "Wall", plots, -12 + 12 * i, 0, 12);
             Plot plot = p.AddComponent<Plot>();
-            plot.requirePopulation = 2 * i;
+            plot.requirePopulation = requirePopulation[i];
+            if (i == 5) plot.plotSize = Building.PlotSize.wall;
             p.AddComponent<BoxCollider>();
             Kit.Art(Kit.Obj("PlotArea", p));
         }

@@ -65,6 +65,11 @@ namespace UnityEngine {
             shader = Shader.Find("Diffuse");
         }
 
+        public Material(Shader shader) {
+            name = shader.name;
+            this.shader = shader;
+        }
+
         public void SetColor(string propertyName, Color color) {
             if (propertyName == "_Color") {
                 this.color = color;
