@@ -47,7 +47,7 @@ public class WaveTests {
         int coins = town.coins;
         s.KillAllMobs();
         Assert.Equal(0, s.MobCount);
-        Assert.Equal(coins + 5 * 5, town.coins);
+        Assert.Equal(coins + 5 * s.waveMobArray[0].mobPrefab.GetComponent<AIMind>().coinValue, town.coins);
         Host.Run(2.1f);
         Assert.Equal(5, s.MobCount);
     }
@@ -191,7 +191,7 @@ public class WaveTests {
         Play.Scene("village");
         TownCenter town = Play.Get<TownCenter>("TownCenter");
         PlayerMaster player = Play.Get<PlayerMaster>("Player");
-        Health mob = Play.Get<Health>("StartMob");
+        Health mob = Play.Get<TutorialMapStart>("Tutorial").startMob.GetComponent<Health>();
         Host.Frame();
         Assert.True(Host.FindPath("Center/AskForTips").activeSelf);
         int coins = town.coins;

@@ -7,9 +7,9 @@ public static partial class Scenes {
     static partial void VillageWaves(GameObject town, GameObject mobMaster) {
         MobSpawner spawner = mobMaster.GetComponent<MobSpawner>();
         spawner.waveMobArray = new MobSpawner.WaveMob[] {
-            WaveMob(Mob("Goblin", 5, 60, true), 1, 0),
-            WaveMob(Mob("Orc", 15, 150, true), 3, 1),
-            WaveMob(Mob("Troll", 30, 300, true), 5, 3),
+            WaveMob(GoblinPrefab(), 1, 0),
+            WaveMob(OrcPrefab(), 3, 1),
+            WaveMob(TrollPrefab(), 5, 3),
         };
         Kit.Set(spawner, "attackHornClip", Kit.Clip("attack-horn", 3));
         Kit.Obj("Area2", mobMaster, -40, 0, 40);
@@ -46,8 +46,7 @@ public static partial class Scenes {
 
         // The tutorial: its start mob, the tip row, the question whether to show tips and the keg kill message.
         GameObject tutorial = Kit.Obj("Tutorial");
-        GameObject startMob = Mob("StartMob", 5, 60, false);
-        startMob.transform.position = new Vector3(8, 0, -6);
+        GameObject startMob = Object.Instantiate(spawner.waveMobArray[0].mobPrefab, new Vector3(0, 0, -40), Quaternion.identity) as GameObject;
         tutorial.AddComponent<TutorialMapStart>().startMob = startMob;
         Kit.Obj("1-ScreamForHelp", startMob).AddComponent<AudioSource>().clip = Kit.Clip("scream-for-help", 2);
         GameObject tips = Kit.Obj("TipMessages");
@@ -65,23 +64,6 @@ public static partial class Scenes {
         kegCam.SetActive(false);
 
         Kit.Obj("AchievementMaster").AddComponent<AchievementMaster>().achievements = Achievements();
-    }
-
-    static GameObject Mob(string name, int coins, float health, bool prefab) {
-        GameObject mob = Kit.Obj(name, null, "Enemy", "Agents");
-        mob.AddComponent<Health>().max = health;
-        mob.AddComponent<NavMeshAgent>();
-        AIMind mind = mob.AddComponent<AIMind>();
-        mind.coinValue = coins;
-        GameObject ragdoll = Kit.Obj(name + "Ragdoll", null, null, "Ragdoll");
-        Kit.Art(ragdoll);
-        Host.MakePrefab(ragdoll);
-        mind.ragdollPrefab = ragdoll;
-        Kit.Box(mob, 1, 2, 1).center = new Vector3(0, 1, 0);
-        mob.AddComponent<Rigidbody>().isKinematic = true;
-        Kit.Art(mob);
-        if (prefab) Host.MakePrefab(mob);
-        return mob;
     }
 
     static MobSpawner.WaveMob WaveMob(GameObject prefab, int weight, int minWaveNum) {
@@ -133,7 +115,6 @@ public static partial class Scenes {
     static GameObject Button(GameObject parent, string name, string text, string target, string message) {
         GameObject b = Kit.Obj(name, parent);
         b.AddComponent<UIButton>();
-        Kit.Box(b, 100, 30, 1);
         UIFindAndSendMessageOnClick send = b.AddComponent<UIFindAndSendMessageOnClick>();
         send.objectName = target;
         send.message = message;
