@@ -50,7 +50,8 @@ public class FollowTrackingCamera : MonoBehaviour {
 	/// Closes in on a fixed object, as the keg kill camera does; FollowPlayer goes back.
 	/// </summary>
 	void FollowZoomedTarget(GameObject go) {
-		playerDistance = distance;
+		if (target.tag == "Player")
+			playerDistance = distance;
 		target = go.transform;
 		distance = minDistance;
 	}

@@ -28,6 +28,8 @@ public class WaveTests {
             item.title = a.ToString();
             item.action = a;
             item.amount = 1;
+            item.buildingName = "Tent";
+            item.level = 1;
             o.objectiveList.Add(item);
         }
     }
@@ -92,7 +94,7 @@ public class WaveTests {
     }
 
     [Fact]
-    public void MobsLevelUpOnlyFromWaveThreeOrInChallengeMode() {
+    public void MobsStayLevelOneBeforeWaveThreeUnlessInChallengeMode() {
         Play.Scene("village");
         MobSpawner s = Spawner();
         s.maxWaveWeightValue = 200;
@@ -128,29 +130,37 @@ public class WaveTests {
         MobSpawner s = Spawner();
         Objectives o = Goals();
         PlayerMaster player = Play.Get<PlayerMaster>("Player");
-        SetObjectives(Objectives.ObjectiveItem.Actions.none, Objectives.ObjectiveItem.Actions.kegKills,
-            Objectives.ObjectiveItem.Actions.waves, Objectives.ObjectiveItem.Actions.none);
+        SetObjectives(Objectives.ObjectiveItem.Actions.none, Objectives.ObjectiveItem.Actions.build,
+            Objectives.ObjectiveItem.Actions.kegKills, Objectives.ObjectiveItem.Actions.waves, Objectives.ObjectiveItem.Actions.none);
         player.kegKills = 5;
         Host.Run(2);
         Assert.Equal(0, o.currentID);
         Assert.False(o.isListChanged);
 
         // Marking one ahead of the current one does not move current.
-        o.CompleteObjective(3);
+        o.CompleteObjective(4);
         Assert.Equal(0, o.currentID);
         o.CompleteObjective(0);
         Assert.Equal(1, o.currentID);
         Assert.True(o.isListChanged);
         UICamera.Click(Host.FindPath("HUD/ObjectiveButton"));
         Assert.False(o.isListChanged);
-        Assert.Contains("[00FF00]none[-]\n[FFFF00]kegKills[-]", Host.FindPath("Windows/ObjectiveList/List").GetComponent<UILabel>().text);
+        Assert.Contains("[00FF00]none[-]\n[FFFF00]build[-]", Host.FindPath("Windows/ObjectiveList/List").GetComponent<UILabel>().text);
+
+        Plot plot = Play.Get<Plot>("Plots/Plot1");
+        plot.gameObject.SetActive(true);
+        Host.Frame();
+        plot.Build(Resources.Load("Structures/Tent") as GameObject);
+        TownCenter.Instance.OnFinishBuilt(plot);
+        Host.Run(1.1f);
+        Assert.Equal(2, o.currentID);
 
         // Keg kills count from when the objective began.
         Host.Run(1.1f);
-        Assert.Equal(1, o.currentID);
+        Assert.Equal(2, o.currentID);
         player.kegKills = 6;
         Host.Run(1.1f);
-        Assert.Equal(2, o.currentID);
+        Assert.Equal(3, o.currentID);
 
         s.SpawnNow();
         Host.Run(1.1f);
@@ -184,6 +194,36 @@ public class WaveTests {
         UICamera.Click(Host.FindPath("Windows/VictoryWindow/MainMenuButton"));
         Host.Run(0.1f);
         Assert.Equal("main-menu", Application.loadedLevelName);
+    }
+
+    [Fact]
+    public void TutorialHintsEachStepAndCompletesTheFirstTwoObjectives() {
+        Play.Scene("village");
+        Objectives o = Goals();
+        TownCenter town = Play.Get<TownCenter>("TownCenter");
+        UILabel tip = Play.Get<UILabel>("TipMessages/Background/Label");
+        Host.Run(1);
+        Play.Get<TutorialMapStart>("Tutorial").startMob.SendMessage("OnDamage", new Hit(5000));
+        Host.Run(3);
+        Assert.Equal(1, o.currentID);
+        Assert.Contains("yellow star", tip.text);
+        UICamera.Click(Host.FindPath("HUD/ObjectiveButton"));
+        Host.Run(6);
+        Assert.Contains("Rotate the camera", tip.text);
+        Host.Hold(KeyCode.Mouse1);
+        Host.SetAxis("Mouse X", 1);
+        Host.Frame();
+        Host.SetAxis("Mouse X", 0);
+        Host.Release(KeyCode.Mouse1);
+        Host.Run(6);
+        Assert.Contains("Zoom the camera", tip.text);
+        Host.SetAxis("Mouse ScrollWheel", 1);
+        Host.Frame();
+        Host.SetAxis("Mouse ScrollWheel", 0);
+        int coins = town.coins;
+        Host.Run(1);
+        Assert.Equal(2, o.currentID);
+        Assert.True(town.coins >= coins + 1000);
     }
 
     [Fact]
