@@ -132,6 +132,23 @@ public class VillagerTests {
     }
 
     [Fact]
+    public void ArenaGoblinIsDressedFightsAVillagerNearItAndLeavesARagdollWhenKilled() {
+        Play.Scene("arena");
+        Host.Run(1);
+        AIMind goblin = System.Array.Find(GameObject.FindGameObjectsWithTag("Enemy"), e => e.name == "Goblin").GetComponent<AIMind>();
+        Assert.Null(goblin.GetComponent<RandomGoblin>());
+        Assert.False(string.IsNullOrEmpty(goblin.myName));
+        Health villager = Play.Get<Health>("VillagerA");
+        villager.transform.position = goblin.transform.position + new Vector3(3, 0, 0);
+        Host.Run(3);
+        Assert.True(villager.current < villager.max);
+        goblin.GetComponent<Health>().OnDamage(new Hit(1000));
+        Host.Frame();
+        Assert.True(goblin == null);
+        Assert.NotNull(Host.FindPath("GoblinRagdoll(Clone)"));
+    }
+
+    [Fact]
     public void LevelRaisesMaxHealthByATenthOfTheBasePerLevelAndHeals() {
         Play.Scene("village");
         Host.Run(1);
