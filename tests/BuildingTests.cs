@@ -115,10 +115,10 @@ public class BuildingTests {
         Assert.False(Host.FindPath("Windows/RotateConfirmWindow").activeSelf);
         Host.Pick(Host.FindPath("Plots/Plot1"));
         Transform table = Host.FindPath("Windows/BuildWindow/BuildAreaPanel/Table").transform;
-        Assert.Equal(7, table.childCount);
+        Assert.Equal(8, table.childCount);   // with the player's Rebirth Shrine
         Assert.Null(table.Find("Spiked Barrier:6"));
         Click("Windows/BuildWindow/Filters/Defence");
-        Assert.Equal(3, table.childCount);
+        Assert.Equal(4, table.childCount);
         Assert.True(table.Find("Beam Obelisk:7/Selected").gameObject.activeSelf);
         Click("Windows/BuildWindow/CloseButton");
     }

@@ -11,12 +11,19 @@ public class PlayerTests {
         Host.Frame();
     }
 
-    // What the brief gives to fight: an object tagged Enemy with Health and a collider on the Agents layer.
-    static Health Enemy(float x, float z, float hp = 100) {
+    // Out of the villagers' and animals' reach, so that the fights are the player's alone.
+    void Away() {
+        player.transform.position = new Vector3(-60, 0, 60);
+        player.SendMessage("Stop");
+    }
+
+    // What the brief gives to fight: an object tagged Enemy with Health and a collider on the Agents layer,
+    // placed beside the player.
+    Health Enemy(float dx, float dz, float hp = 100) {
         GameObject e = new GameObject("Goblin");
         e.tag = "Enemy";
         e.layer = LayerMask.NameToLayer("Agents");
-        e.transform.position = new Vector3(x, 0, z);
+        e.transform.position = player.transform.position + new Vector3(dx, 0, dz);
         BoxCollider box = e.AddComponent<BoxCollider>();
         box.size = new Vector3(1, 2, 1);
         box.center = new Vector3(0, 1, 0);
@@ -46,13 +53,23 @@ public class PlayerTests {
         Host.Frame();
     }
 
+    static void Click(string slot) {
+        UICamera.Click(Host.FindPath("HUD/QuickBar/" + slot));
+    }
+
+    Energy Energy() {
+        return player.GetComponent<Energy>();
+    }
+
     [Fact]
     public void PlayerWalksTargetsAnEnemyAndKillsItWithTheSword() {
-        ClickOn(new Vector3(-6, 0, -6));
+        Away();
+        Vector3 spot = player.transform.position + new Vector3(6, 0, 0);
+        ClickOn(spot);
         Host.Run(3);
-        Assert.True(Vector3.Distance(player.transform.position, new Vector3(-6, 0, -6)) < 2, "at " + player.transform.position);
+        Assert.True(Vector3.Distance(player.transform.position, spot) < 2, "at " + player.transform.position);
 
-        Health goblin = Enemy(4, -6, 30);
+        Health goblin = Enemy(10, 0, 30);
         Press(KeyCode.Alpha2);
         ClickOn(goblin);
         Host.Run(8);
@@ -64,10 +81,11 @@ public class PlayerTests {
 
     [Fact]
     public void StopAndADeadTargetEndTheChase() {
-        Health goblin = Enemy(20, -6);
+        Away();
+        Health goblin = Enemy(20, 0);
         ClickOn(goblin);
         Host.Run(1);
-        Assert.True(player.transform.position.x > 0.5f);
+        Assert.True(player.transform.position.x > -59.5f);
         Press(KeyCode.X);
         Vector3 stopped = player.transform.position;
         Host.Run(6);
@@ -84,9 +102,10 @@ public class PlayerTests {
 
     [Fact]
     public void EachWeaponCountsItsKillsAndTheBowSpendsOneArrowAShot() {
+        Away();
         player.arrows = 2;
         Press(KeyCode.Alpha3);
-        Health far = Enemy(0, 4, 25);   // 10 away: in bow range, out of melee reach
+        Health far = Enemy(10, 0, 25);   // in bow range, out of melee reach
         ClickOn(far);
         Host.Run(3.5f);
         Assert.Equal(0, player.arrows);
@@ -96,7 +115,7 @@ public class PlayerTests {
         Assert.Equal(1, player.bowKills);
 
         Press(KeyCode.Alpha1);
-        Health near = Enemy(player.transform.position.x + 1.5f, player.transform.position.z, 5);
+        Health near = Enemy(1.5f, 0, 5);
         ClickOn(near);
         Host.Run(2);
         Assert.True(near.isDead);
@@ -131,9 +150,10 @@ public class PlayerTests {
 
     [Fact]
     public void QuickBarSlotCastsAFireballAtTheTargetAndTimesItsCooldown() {
-        Health goblin = Enemy(0, -1);
+        Away();
+        Health goblin = Enemy(0, 5);
         ClickOn(goblin);
-        UICamera.Click(Host.FindPath("HUD/QuickBar/QB2"));
+        Click("QB2");
         Assert.Equal(85, Energy().current, 0);
         Host.Run(1);
         Assert.InRange(goblin.current, 70, 80);   // 25 fire, give or take a fifth
@@ -150,13 +170,13 @@ public class PlayerTests {
 
     [Fact]
     public void CastIsRefusedWithoutTargetEnergyOrWithinTheCooldown() {
-        GameObject bar = Host.FindPath("HUD/QuickBar");
-        UICamera.Click(Host.FindPath("HUD/QuickBar/QB4"));   // Toxic Bolt needs a target
+        Away();
+        Click("QB4");   // Toxic Bolt needs a target
         Assert.Equal(100, Energy().current, 0);
 
-        ClickOn(Enemy(0, -1));
+        ClickOn(Enemy(0, 5));
         Energy().current = 4;
-        UICamera.Click(Host.FindPath("HUD/QuickBar/QB4"));   // 5 energy
+        Click("QB4");   // 5 energy
         Assert.Equal(4, Energy().current, 1);
 
         Energy().current = 100;
@@ -172,12 +192,13 @@ public class PlayerTests {
     public void HealAndGroundSkillsActWhereTheyAreMeant() {
         Health health = player.GetComponent<Health>();
         health.current = 10;
-        UICamera.Click(Host.FindPath("HUD/QuickBar/QB10"));
+        Click("QB10");
         Assert.Equal(health.max, health.current);
 
+        Away();
         Health goblin = Enemy(0, 10);
         ClickOn(goblin);
-        UICamera.Click(Host.FindPath("HUD/QuickBar/QB1"));   // Tainted Soil
+        Click("QB1");   // Tainted Soil
         GameObject area = Host.FindPath("Tainted Soil");
         Assert.NotNull(area);
         Assert.Equal(goblin.transform.position, area.transform.position);
@@ -185,7 +206,7 @@ public class PlayerTests {
 
     [Fact]
     public void PlayerTakesThePickupItWalksOnto() {
-        ClickOn(new Vector3(-6, 0, -6));
+        ClickOn(Host.FindPath("Pickups").transform.GetChild(0).position);
         Host.Run(3);
         Assert.Equal(0, Host.FindPath("Pickups").transform.childCount);
         Item sword = Assert.Single(player.items);
@@ -201,11 +222,11 @@ public class PlayerTests {
 
     [Fact]
     public void KegIsPlacedExplodesOnAnEnemyAndCountsItsKill() {
+        Away();
         Press(KeyCode.V);
         Assert.Equal(1, player.KegAmmo);
         Assert.Equal(1, player.KegCount);
-        Health goblin = Enemy(6, -6, 50);
-        goblin.transform.position = player.transform.position + new Vector3(1, 0, 0);
+        Health goblin = Enemy(1, 0, 50);
         Host.Frame();
         Assert.True(goblin.isDead);
         Assert.Equal(0, player.KegCount);
@@ -241,9 +262,5 @@ public class PlayerTests {
         Assert.True(player.SetBuilding(true));
         TownCenter.Instance.WaveStart();
         Assert.Equal(PlayerMaster.State.idle, player.myState);
-    }
-
-    Energy Energy() {
-        return player.GetComponent<Energy>();
     }
 }

@@ -20,7 +20,6 @@ public static partial class Scenes {
         PlayerMaster master = player.GetComponent<PlayerMaster>();
         master.kegPrefab = kegPrefab;
         master.KegAmmo = 2;
-        master.arrows = 10;
 
         // The quick bar: slots QB1..QB10 bind skills by name and time their cooldowns once switched on.
         GameObject hud = GameObject.Find("HUD");
