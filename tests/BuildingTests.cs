@@ -34,6 +34,13 @@ public class BuildingTests {
         return Play.Get<Plot>("Plots/" + plot).plotBuilding;
     }
 
+    // The buildings behind the list items, named "shortName:id".
+    static System.Collections.Generic.List<Building> Listed(Transform table) {
+        var list = new System.Collections.Generic.List<Building>();
+        foreach (Transform item in table) list.Add(BuildList.buildingList[int.Parse(item.name.Split(':')[1])].GetComponent<Building>());
+        return list;
+    }
+
     static GameObject Foe(Vector3 at, string tag = "Enemy") {
         GameObject go = new GameObject(tag);
         go.tag = tag;
@@ -98,8 +105,9 @@ public class BuildingTests {
         Assert.Equal(836, town.coins);
         Click("Windows/RotateConfirmWindow/Cancel");
         Assert.Equal(920, town.coins);
+        int arrows = Play.Get<PlayerMaster>("Player").arrows;
         Building fletcher = Build("Plot2", "Fletcher");
-        Assert.Equal(10, Play.Get<PlayerMaster>("Player").arrows);
+        Assert.Equal(arrows + 10, Play.Get<PlayerMaster>("Player").arrows);
         Host.Pick(fletcher.gameObject);
         Click("Windows/UpgradeWindow/SellButton");
         Click("Windows/ConfirmWindow/ConfirmButton");
@@ -115,10 +123,10 @@ public class BuildingTests {
         Assert.False(Host.FindPath("Windows/RotateConfirmWindow").activeSelf);
         Host.Pick(Host.FindPath("Plots/Plot1"));
         Transform table = Host.FindPath("Windows/BuildWindow/BuildAreaPanel/Table").transform;
-        Assert.Equal(7, table.childCount);
-        Assert.Null(table.Find("Spiked Barrier:6"));
+        Assert.All(Listed(table), b => Assert.Equal(Building.PlotSize.small, b.plotSize));
+        Assert.Contains(Listed(table), b => b.shortName == "Tent");
         Click("Windows/BuildWindow/Filters/Defence");
-        Assert.Equal(3, table.childCount);
+        Assert.All(Listed(table), b => Assert.Equal(Building.BuildingClass.Defence, b.buildingClass));
         Assert.True(table.Find("Beam Obelisk:7/Selected").gameObject.activeSelf);
         Click("Windows/BuildWindow/CloseButton");
     }
