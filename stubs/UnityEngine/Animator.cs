@@ -1,5 +1,6 @@
 // Stand-in for UnityEngine's Animator, AnimatorStateInfo and Avatar (Unity 4 Mecanim API): a parameter
-// store and one layer of named, tagged states given by the host; no transitions are evaluated.
+// store and one layer of named, tagged states given by the host; no parameter transitions are evaluated, a
+// played state only returns to the first.
 using System;
 using System.Collections.Generic;
 using System.Text;
@@ -145,6 +146,11 @@ namespace UnityEngine {
         internal static void StepAll(float dt) {
             foreach (Animator a in Engine.Live<Animator>()) {
                 a.time += dt;
+                // A state other than the first plays once and goes back to the first, as its exit-time transition does.
+                if (a.current > 0 && a.current < a.stateLengths.Count && a.time >= a.stateLengths[a.current]) {
+                    a.current = 0;
+                    a.time = 0f;
+                }
             }
         }
     }
