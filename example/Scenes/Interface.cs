@@ -26,7 +26,6 @@ static class InterfaceScenes {
 
         GameObject ui = Interface("Interface");
         ui.AddComponent<AutoHideCursor>();
-        UI("Tooltip", ui).AddComponent<UITooltip>();
         Label(ui, "Version", "").gameObject.AddComponent<VersionLabel>();
         Help(ui);
 
@@ -62,7 +61,6 @@ static class InterfaceScenes {
         saved.func = "SetVolume";
 
         // The key map: a click on a row binds the next key pressed; Save (also the Select key) and Load.
-        string keysPath = "Interface/Menus/Options/Pages/Keys";
         GameObject keys = UI("Keys", pages);
         keys.AddComponent<KeyMapMenu>();
         foreach (string button in new[] { "Game Help", "Build", "Powder Keg" }) {
@@ -75,7 +73,7 @@ static class InterfaceScenes {
         save.callFunction = "SaveKeyMap";
         save.isOnClick = true;
         UIFindAndSendMessageOnClick load = Button(keys, "Load", "Load").AddComponent<UIFindAndSendMessageOnClick>();
-        load.objectName = keysPath;
+        load.objectName = "Interface/Menus/Options/Pages/Keys";
         load.message = "LoadKeyMap";
 
         // The ending: when the town hears it has won, its cutscene plays and the game starts over.
