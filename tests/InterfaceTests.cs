@@ -41,6 +41,60 @@ public class InterfaceTests : IDisposable {
     }
 
     [Fact]
+    public void KeyRemappedInTheOptionsIsSavedAndReadOnTheNextStart() {
+        RBInput.DefaultButtons(); RBInput.LoadKeyMap(); // TEMP
+        Play.Scene("village");
+        Host.Frame();
+        Click("Interface/OptionsButton");
+        Click(Options + "/KeysTab");
+        UILabel help = Play.Get<UILabel>(Options + "/Pages/Keys/GameHelp");
+        Assert.Equal("F1", help.text);
+        Click(Options + "/Pages/Keys/GameHelp");
+        Key(KeyCode.F2);
+        Assert.Equal("F2", help.text);
+        Key(KeyCode.Return);   // Save's key
+        Assert.Contains("Game Help:283", PlayerPrefs.GetString("KeyMap"));
+        Click(Options + "/Pages/Keys/GameHelp");
+        Key(KeyCode.F3);
+        Click(Options + "/Pages/Keys/Load");
+        Assert.Equal("F2", help.text);
+        Key(KeyCode.Escape);   // Close's key
+        Assert.False(Find(Options).activeSelf);
+
+        RBInput.RemoveAllButtons();   // the next start
+        RBInput.DefaultButtons(); RBInput.LoadKeyMap(); // TEMP
+        Play.Scene("village");
+        Host.Frame();
+        Key(KeyCode.F1);
+        Assert.False(Find("Interface/Help/HelpText").activeSelf);
+        Key(KeyCode.F2);
+        Assert.True(Find("Interface/Help/HelpText").activeSelf);
+        Play.Get<TutorialHelp>("Interface/Help").StopTutorial();
+        Host.Run(0.6f);
+        NoErrorLine();
+    }
+
+    [Fact]
+    public void HelpOpensOnF1WhenNoWindowIsOpenStepsOnAnyKeyAndClosesOnCancel() {
+        RBInput.DefaultButtons(); RBInput.LoadKeyMap(); // TEMP
+        Play.Scene("village");
+        Host.Frame();
+        Key(KeyCode.F1);
+        Assert.True(Find("Interface/Help/HelpText").activeSelf && Find("Interface/Help/Screen1").activeSelf);
+        Assert.Equal(0f, Time.timeScale);
+        Key(KeyCode.Space);
+        Assert.True(!Find("Interface/Help/Screen1").activeSelf && Find("Interface/Help/Screen2").activeSelf);
+        Key(KeyCode.Escape);   // its press steps, its release closes
+        Host.Run(0.6f);
+        Assert.DoesNotContain(Find("Interface/Help").GetComponentsInChildren<UILabel>(false), l => l.gameObject.activeInHierarchy);
+        Assert.Equal(1f, Time.timeScale);
+        Click("Interface/OptionsButton");
+        Key(KeyCode.F1);
+        Assert.False(Find("Interface/Help/HelpText").activeSelf);
+        NoErrorLine();
+    }
+
+    [Fact]
     public void IntroPlaysItsShotsThenLoadsTheVillage() {
         Play.Scene("Intro");
         Host.Run(1.5f);
@@ -150,7 +204,10 @@ public class InterfaceTests : IDisposable {
         Click("Interface/OptionsButton");
         Assert.Equal(windows + 1, WindowManager.count);
         Assert.True(Find(Options + "/Pages/Sound").activeSelf && !Find(Options + "/Pages/Keys").activeSelf);
-        Click(Options + "/KeysTab");
+        Host.SetAxis("Horizontal", 1);   // the right tab's input button
+        Host.PressButton("Horizontal");
+        Host.Run(0.06f);
+        Host.SetAxis("Horizontal", 0);
         Assert.True(!Find(Options + "/Pages/Sound").activeSelf && Find(Options + "/Pages/Keys").activeSelf);
         Click(Options + "/Close");
         Assert.False(Find(Options).activeSelf);
@@ -234,6 +291,10 @@ public class InterfaceTests : IDisposable {
         Assert.True(Vector3.Distance(Find("Walker").transform.position, walkerTo) < 2);
         Assert.True(Vector3.Distance(toon.transform.position, Vector3.zero) < 0.1f);
         Assert.Equal(ToonState.idle, toon.toonState);
+        toon.SetState(ToonState.attack_melee);
+        Assert.True(toon.animation.IsPlaying("attack"));
+        Host.Run(1.1f);   // the attack plays once, then idle
+        Assert.True(toon.animation.IsPlaying("idle"));
         NoErrorLine();
     }
 
