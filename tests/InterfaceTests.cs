@@ -42,7 +42,6 @@ public class InterfaceTests : IDisposable {
 
     [Fact]
     public void KeyRemappedInTheOptionsIsSavedAndReadOnTheNextStart() {
-        RBInput.DefaultButtons(); RBInput.LoadKeyMap(); // TEMP
         Play.Scene("village");
         Host.Frame();
         Click("Interface/OptionsButton");
@@ -62,7 +61,6 @@ public class InterfaceTests : IDisposable {
         Assert.False(Find(Options).activeSelf);
 
         RBInput.RemoveAllButtons();   // the next start
-        RBInput.DefaultButtons(); RBInput.LoadKeyMap(); // TEMP
         Play.Scene("village");
         Host.Frame();
         Key(KeyCode.F1);
@@ -76,7 +74,6 @@ public class InterfaceTests : IDisposable {
 
     [Fact]
     public void HelpOpensOnF1WhenNoWindowIsOpenStepsOnAnyKeyAndClosesOnCancel() {
-        RBInput.DefaultButtons(); RBInput.LoadKeyMap(); // TEMP
         Play.Scene("village");
         Host.Frame();
         Key(KeyCode.F1);
