@@ -83,7 +83,7 @@ public class InterfaceTests : IDisposable {
         Assert.True(!Find("Interface/Help/Screen1").activeSelf && Find("Interface/Help/Screen2").activeSelf);
         Key(KeyCode.Escape);   // its press steps, its release closes
         Host.Run(0.6f);
-        Assert.DoesNotContain(Find("Interface/Help").GetComponentsInChildren<UILabel>(false), l => l.gameObject.activeInHierarchy);
+        Assert.Empty(Find("Interface/Help").GetComponentsInChildren<UILabel>(false));
         Assert.Equal(1f, Time.timeScale);
         Click("Interface/OptionsButton");
         Key(KeyCode.F1);
