@@ -183,6 +183,9 @@ public class WaveTests {
         Assert.False(window.activeSelf);
         o.CompleteObjective(6);
         Assert.True(window.activeSelf);
+        // The tutorial's keg step slowed time a little; it is back to normal a second after.
+        Host.Run(1.1f);
+        Assert.Equal(1f, Time.timeScale);
         Assert.Equal("0", Host.FindPath("Windows/VictoryWindow/Waves").GetComponent<UILabel>().text);
         Assert.Matches("^0:00:0[12]$", Host.FindPath("Windows/VictoryWindow/Time").GetComponent<UILabel>().text);
 

@@ -46,7 +46,7 @@ public static partial class Scenes {
 
         // The tutorial: its start mob, the tip row, the question whether to show tips and the keg kill message.
         GameObject tutorial = Kit.Obj("Tutorial");
-        GameObject startMob = Object.Instantiate(spawner.waveMobArray[0].mobPrefab, new Vector3(-24, 0, 14), Quaternion.identity) as GameObject;
+        GameObject startMob = Object.Instantiate(spawner.waveMobArray[0].mobPrefab, new Vector3(-30, 0, 30), Quaternion.identity) as GameObject;
         // It keeps near its spot, in sight of the player and out of the villagers' way.
         startMob.GetComponent<AIMind>().roamRadius = 3;
         tutorial.AddComponent<TutorialMapStart>().startMob = startMob;
