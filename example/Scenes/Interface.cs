@@ -316,7 +316,7 @@ static class InterfaceScenes {
         sync.syncObjectTransform = corpse.transform;
         sync.armature = Kit.Obj("Armature", ragdoll);
 
-        // A turntable, a fountain with a random water loop and birds that call now and then.
+        // A turntable, a fountain with a random water loop and birds that call every 4 s.
         Kit.Obj("Turntable", null, 0, 0, 10).AddComponent<RotateY>();
         GameObject fountain = Kit.Obj("Fountain", null, 8, 0, -6);
         AudioSource water = fountain.AddComponent<AudioSource>();
@@ -324,7 +324,7 @@ static class InterfaceScenes {
         fountain.AddComponent<RandomClip>()._audioClips.AddRange(new[] { Kit.Clip("water1", 6), Kit.Clip("water2", 7) });
         DelayedSoundClip call = Kit.Obj("Birds", null, 0, 12, 20).AddComponent<DelayedSoundClip>();
         call.sound = Kit.Clip("bird-call", 1.2f);
-        call.randomize = true;
+        call.delay = 4;
         call.loop = true;
     }
 
