@@ -7,7 +7,6 @@ public class TownTests {
     public void TownSpawnsItsStartVillagersAndEarnsIncomePerVillager() {
         Play.Scene("village");
         TownCenter town = Play.Get<TownCenter>("TownCenter");
-        Host.Run(1.0f);   // past the first, partial second when the scene loads between whole seconds
         int start = town.coins;
         Host.Run(5.0f);
         Assert.Equal(3, town.population);
