@@ -5,15 +5,16 @@ using System.Collections.Generic;
 /// The player's character: controls, fighting, build mode, skills and powder kegs.
 /// </summary>
 public class PlayerMaster : MonoBehaviour {
+	private const float MELEE_RANGE = 2.5f;		// How close a target must be to strike it
+	private const float BOW_RANGE = 15.0f;		// How close a target must be to shoot it
+	private const float ATTACK_DELAY = 1.0f;	// Minimum time between attacks in seconds
+
 	public enum State { idle, build }
 
 	public State myState = State.idle;
 	public Hit baseHit = new Hit(10.0f);
 	public WeaponType myWeapon = WeaponType.punch;
 	public int arrows = 0;
-	public float meleeRange = 2.5f;			// How close a target must be to strike it
-	public float bowRange = 15.0f;			// How close a target must be to shoot it
-	public float attackDelay = 1.0f;		// Minimum time between attacks in seconds
 	public GameObject quickBar;				// Its slots hear OnCast after a cast
 	public GameObject kegPrefab;
 	public List<Item> items = new List<Item>();
@@ -139,7 +140,7 @@ public class PlayerMaster : MonoBehaviour {
 		}
 	}
 
-	// Strikes or shoots a living target in reach at most once per attackDelay, and follows it otherwise.
+	// Strikes or shoots a living target in reach at most once a second, and follows it otherwise.
 	void Fight() {
 		if (target == null)
 			return;
@@ -150,14 +151,14 @@ public class PlayerMaster : MonoBehaviour {
 			return;
 		}
 		bool isShooting = myWeapon == WeaponType.bow && arrows > 0;
-		if (Vector3.Distance(transform.position, target.transform.position) > (isShooting ? bowRange : meleeRange)) {
+		if (Vector3.Distance(transform.position, target.transform.position) > (isShooting ? BOW_RANGE : MELEE_RANGE)) {
 			movement.SetTarget(target.transform);
 			return;
 		}
 		movement.Stop();
 		if (Time.time < nextAttackTime)
 			return;
-		nextAttackTime = Time.time + attackDelay;
+		nextAttackTime = Time.time + ATTACK_DELAY;
 		if (isShooting)
 			arrows--;
 		target.SendMessage("OnDamage", baseHit);

@@ -5,11 +5,12 @@ using System.Collections;
 /// A powder keg the player places. It blows up when an enemy walks into its trigger.
 /// </summary>
 public class PowderKeg : MonoBehaviour {
+	private const float KILL_CAM_TIME = 2.0f;	// How long the camera follows the blast
+
 	public static bool isKillCamEnabled = true;
 
 	public float radius = 5.0f;			// Enemies on the Agents layer within this are damaged
 	public float damage = 100.0f;
-	public float killCamTime = 2.0f;	// How long the camera follows the blast
 
 	private PlayerMaster player;
 	private bool hasExploded = false;
@@ -41,7 +42,7 @@ public class PowderKeg : MonoBehaviour {
 		collider.enabled = false;
 		if (isKillCamEnabled) {
 			Camera.main.SendMessage("FollowZoomedTarget", gameObject);
-			yield return new WaitForSeconds(killCamTime);
+			yield return new WaitForSeconds(KILL_CAM_TIME);
 			Camera.main.SendMessage("FollowPlayer");
 		}
 		Destroy(gameObject);
