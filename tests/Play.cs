@@ -9,12 +9,14 @@ using Xunit;
 public static class Play {
     static bool started;
 
+    // Each scene starts from the same random seed, so a test plays the same way in any order.
     public static void Scene(string name, params string[] options) {
         if (!started) {
             Host.dataPath = Path.Combine(Path.GetTempPath(), "village-tests-" + System.Guid.NewGuid().ToString("N"));
             Program.Start(options);
             started = true;
         }
+        Host.seed = 1;
         Host.LoadScene(name);
     }
 
