@@ -31,28 +31,34 @@ public class Commands {
         switch (w[0]) {
             case "wait": Host.Run(Number(w[1])); break;
             case "frame": Host.Frame(); break;
-            case "key": Host.Press(Key(w[1])); Host.Frame(); break;
+            case "key": Host.Press(Key(w[1])); Host.Frame(); Host.Frame(); break;   // down one frame, up the next
             case "hold": Host.Hold(Key(w[1])); break;
             case "release": Host.Release(Key(w[1])); break;
-            case "axis": Host.SetAxis(string.Join(" ", w, 1, w.Length - 2), Number(w[w.Length - 1])); break;
+            case "axis": Host.SetAxis(Rest(w, 1, 1), Number(w[w.Length - 1])); break;
             case "mouse": Host.mousePosition = new Vector3(Number(w[1]), Number(w[2]), 0); break;
-            case "click": UICamera.Click(Find(w[1])); break;
-            case "hover": UICamera.Hover(Find(w[1])); break;
-            case "pick": Host.Pick(Find(w[1])); break;
+            case "click": UICamera.Click(Find(Rest(w, 1, 0))); break;
+            case "hover": UICamera.Hover(Find(Rest(w, 1, 0))); break;
+            case "pick": Host.Pick(Find(Rest(w, 1, 0))); break;
             case "send":
                 if (w.Length > 3) Find(w[1]).SendMessage(w[2], Argument(w, 3));
                 else Find(w[1]).SendMessage(w[2]);
                 break;
             case "show":
-                foreach (UILabel label in Find(w[1]).GetComponentsInChildren<UILabel>(false)) {
+                foreach (UILabel label in Find(Rest(w, 1, 0)).GetComponentsInChildren<UILabel>(false)) {
                     output.WriteLine(label.name + ": " + label.text);
                 }
                 break;
-            case "get": output.WriteLine(w[2] + " = " + Format(Get(Find(w[1]), w[2]))); break;
+            case "get": output.WriteLine(w[w.Length - 1] + " = " + Format(Get(Find(Rest(w, 1, 1)), w[w.Length - 1]))); break;
             case "scene": Host.LoadScene(w[1]); break;
             case "quit": Host.quit = true; break;
             default: throw new CommandException("bad command: " + string.Join(" ", w));
         }
+    }
+
+    // The words from 'from' on, less the last 'less' of them: names and paths may hold spaces.
+    static string Rest(string[] w, int from, int less) {
+        if (w.Length - from - less < 1) throw new IndexOutOfRangeException();
+        return string.Join(" ", w, from, w.Length - from - less);
     }
 
     static float Number(string s) {
