@@ -254,8 +254,6 @@ public class AIMind : MonoBehaviour {
 		if (ragdollPrefab != null) {
 			GameObject ragdoll = Instantiate(ragdollPrefab, transform.position, transform.rotation) as GameObject;
 			ragdoll.GetComponent<RagdollSync>().SyncToObject(transform);
-			// The ragdoll takes the body's place.
-			Destroy(gameObject);
 		}
 	}
 }

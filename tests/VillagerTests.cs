@@ -132,6 +132,19 @@ public class VillagerTests {
     }
 
     [Fact]
+    public void WaveGoblinsWalkFromTheirAreaToTheirHomeInTownAndFightTheVillagers() {
+        Play.Scene("village");
+        Host.Frame();
+        Play.Get<MobSpawner>("MobMaster").SpawnNow();
+        Host.Run(2);
+        AIMind goblin = Play.Get<AIMind>("Mobs/Goblin");
+        Assert.Equal(AIMind.State.move, goblin.myState);
+        Assert.True(Vector3.Distance(goblin.transform.position, goblin.homePosition) > 30);
+        Host.Run(25);
+        Assert.True(TownCenter.Instance.villagerDeathCount > 0);
+    }
+
+    [Fact]
     public void ArenaGoblinIsDressedFightsAVillagerNearItAndLeavesARagdollWhenKilled() {
         Play.Scene("arena");
         Host.Run(1);
