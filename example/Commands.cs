@@ -22,6 +22,8 @@ public class Commands {
             Execute(w);
         } catch (CommandException e) {
             output.WriteLine(e.Message);
+        } catch (TargetInvocationException e) {
+            output.WriteLine("cannot read: " + line.Trim() + " (" + e.InnerException.Message + ")");
         } catch (Exception e) when (e is FormatException || e is ArgumentException || e is IndexOutOfRangeException) {
             output.WriteLine("bad command: " + line.Trim());
         }
