@@ -20,7 +20,6 @@ namespace UnityEngine {
     public sealed class Coroutine : YieldInstruction {
         internal MonoBehaviour owner;
         internal IEnumerator routine;
-        internal string methodName;
         internal bool done;
         internal object waitFor;     // null (next frame), Coroutine, AsyncOperation
         internal double resumeAt;    // scaled time, for WaitForSeconds
@@ -31,13 +30,13 @@ namespace UnityEngine {
     internal static class Coroutines {
         internal static readonly List<Coroutine> running = new List<Coroutine>();
 
-        internal static Coroutine Start(MonoBehaviour owner, IEnumerator routine, string methodName) {
+        internal static Coroutine Start(MonoBehaviour owner, IEnumerator routine) {
             if (routine == null || !owner) return null;
             if (!owner.gameObject.activeInHierarchy) {
                 Debug.LogError("Coroutine couldn't be started because the game object '" + owner.name + "' is inactive!");
                 return null;
             }
-            var c = new Coroutine { owner = owner, routine = routine, methodName = methodName };
+            var c = new Coroutine { owner = owner, routine = routine };
             running.Add(c);
             Step(c);
             return c;

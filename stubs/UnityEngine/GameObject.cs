@@ -5,7 +5,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine {
 
-    public enum PrimitiveType { Sphere = 0, Capsule = 1, Cylinder = 2, Cube = 3, Plane = 4, Quad = 5 }
+    public enum PrimitiveType { Cube = 3 }
 
     public sealed class GameObject : Object {
         internal readonly List<Component> components = new List<Component>();

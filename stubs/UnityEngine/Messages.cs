@@ -62,16 +62,12 @@ namespace UnityEngine {
                 Engine.LogException(e.InnerException ?? e);
                 return true;
             }
-            if (runCoroutine && result is IEnumerator routine && c is MonoBehaviour mb) Coroutines.Start(mb, routine, null);
+            if (runCoroutine && result is IEnumerator routine && c is MonoBehaviour mb) Coroutines.Start(mb, routine);
             return true;
         }
 
         internal static bool Call(Component c, string name) {
             return TryCall(c, name, null, false, out _, true);
-        }
-
-        internal static bool Call(Component c, string name, object arg) {
-            return TryCall(c, name, arg, true, out _, true);
         }
 
         internal static void Send(GameObject go, string name, object value, bool hasArg, SendMessageOptions options, bool broadcast) {

@@ -10,7 +10,7 @@ namespace UnityEngine {
 
         public static void print(object message) { Debug.Log(message); }
 
-        public Coroutine StartCoroutine(IEnumerator routine) { return Coroutines.Start(this, routine, null); }
+        public Coroutine StartCoroutine(IEnumerator routine) { return Coroutines.Start(this, routine); }
 
         public Coroutine StartCoroutine(string methodName) {
             object result;
@@ -18,7 +18,7 @@ namespace UnityEngine {
                 Debug.LogError("Coroutine '" + methodName + "' couldn't be started!");
                 return null;
             }
-            return result is IEnumerator routine ? Coroutines.Start(this, routine, methodName) : null;
+            return result is IEnumerator routine ? Coroutines.Start(this, routine) : null;
         }
     }
 }

@@ -145,20 +145,6 @@ namespace UnityEngine {
             return new Quaternion(-rotation.x / n, -rotation.y / n, -rotation.z / n, rotation.w / n);
         }
 
-        // Angle in degrees (0..180) of the turn from a to b.
-        public static float Angle(Quaternion a, Quaternion b) {
-            a = Normalized(a);
-            b = Normalized(b);
-            if (Dot(a, b) < 0f) {
-                b = new Quaternion(-b.x, -b.y, -b.z, -b.w);
-            }
-            double dx = a.x - b.x, dy = a.y - b.y, dz = a.z - b.z, dw = a.w - b.w;
-            double sx = a.x + b.x, sy = a.y + b.y, sz = a.z + b.z, sw = a.w + b.w;
-            double diff = Math.Sqrt(dx * dx + dy * dy + dz * dz + dw * dw);
-            double sum = Math.Sqrt(sx * sx + sy * sy + sz * sz + sw * sw);
-            return (float)(4.0 * Math.Atan2(diff, sum) * (180.0 / Math.PI));
-        }
-
         // t is clamped to [0, 1]; takes the short way round; the result is normalized.
         public static Quaternion Lerp(Quaternion a, Quaternion b, float t) {
             t = Mathf.Clamp(t, 0f, 1f);

@@ -4,8 +4,7 @@ namespace UnityEngine {
     public enum ForceMode {
         Force = 0,
         Impulse = 1,
-        VelocityChange = 2,
-        Acceleration = 5
+        VelocityChange = 2
     }
 
     public sealed class Rigidbody : Component {
@@ -26,7 +25,6 @@ namespace UnityEngine {
             }
             switch (mode) {
                 case ForceMode.Force: velocity += force * (Engine.fixedDeltaTime / mass); break;
-                case ForceMode.Acceleration: velocity += force * Engine.fixedDeltaTime; break;
                 case ForceMode.Impulse: velocity += force / mass; break;
                 default: velocity += force; break;
             }

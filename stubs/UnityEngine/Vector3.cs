@@ -36,10 +36,6 @@ namespace UnityEngine {
             }
         }
 
-        public void Normalize() {
-            this = normalized;
-        }
-
         public static float Dot(Vector3 lhs, Vector3 rhs) {
             return lhs.x * rhs.x + lhs.y * rhs.y + lhs.z * rhs.z;
         }
@@ -83,10 +79,6 @@ namespace UnityEngine {
 
         public static Vector3 operator -(Vector3 a, Vector3 b) {
             return new Vector3(a.x - b.x, a.y - b.y, a.z - b.z);
-        }
-
-        public static Vector3 operator -(Vector3 a) {
-            return new Vector3(-a.x, -a.y, -a.z);
         }
 
         public static Vector3 operator *(Vector3 a, float d) {
