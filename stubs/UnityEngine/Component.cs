@@ -53,10 +53,6 @@ namespace UnityEngine {
             Messages.Send(gameObjectField, methodName, value, true, options, false);
         }
 
-        public void BroadcastMessage(string methodName) {
-            Messages.Send(gameObjectField, methodName, null, false, SendMessageOptions.RequireReceiver, true);
-        }
-
         public void BroadcastMessage(string methodName, SendMessageOptions options) {
             Messages.Send(gameObjectField, methodName, null, false, options, true);
         }
