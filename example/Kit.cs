@@ -19,6 +19,18 @@ public static class Kit {
         return go;
     }
 
+    // A flat ground on the Terrain layer, a tagged main camera looking down at the origin, and the listener.
+    public static void Ground(float size, float cameraHeight) {
+        GameObject ground = Obj("Ground", null, "Terrain", "Terrain");
+        ground.transform.position = new Vector3(0, -0.5f, 0);
+        Box(ground, size, 1, size);
+        GameObject camera = Obj("Main Camera", null, "MainCamera", null);
+        camera.transform.position = new Vector3(0, cameraHeight, -cameraHeight);
+        camera.transform.LookAt(Vector3.zero);
+        camera.AddComponent<Camera>();
+        Obj("AudioListener");
+    }
+
     // An inspector value of a private [SerializeField] field.
     public static void Set(object component, string field, object value) {
         component.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(component, value);

@@ -239,14 +239,7 @@ static class InterfaceScenes {
     // The sandbox: a keyboard rig, movers on a Rigidbody, a legacy-clip walker sent by clicks, idle
     // variations, a ragdoll taking over a body, and the small helpers.
     public static void Sandbox() {
-        GameObject ground = Kit.Obj("Ground", null, "Terrain", "Terrain");
-        ground.transform.position = new Vector3(0, -0.5f, 0);
-        Kit.Box(ground, 200, 1, 200);
-        GameObject camera = Kit.Obj("Main Camera", null, "MainCamera", null);
-        camera.transform.position = new Vector3(0, 20, -20);
-        camera.transform.LookAt(Vector3.zero);
-        camera.AddComponent<Camera>();
-        Kit.Obj("AudioListener");
+        Kit.Ground(200, 20);
 
         // Heldric: AIMaster reads the keys into his Animator; his voice and footsteps play their clips; his sword's
         // animation event OnMeleeHit pushes the dummy and leaves a short-lived spark.

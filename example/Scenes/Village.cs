@@ -4,15 +4,7 @@ using UnityEngine;
 public static partial class Scenes {
 
     static void Village() {
-        GameObject ground = Kit.Obj("Ground", null, "Terrain", "Terrain");
-        ground.transform.position = new Vector3(0, -0.5f, 0);
-        Kit.Box(ground, 400, 1, 400);
-
-        GameObject camera = Kit.Obj("Main Camera", null, "MainCamera", null);
-        camera.transform.position = new Vector3(0, 30, -30);
-        camera.transform.LookAt(Vector3.zero);
-        camera.AddComponent<Camera>();
-        Kit.Obj("AudioListener");
+        Kit.Ground(400, 30);
         SFX sfx = Kit.Obj("SFXObject").AddComponent<SFX>();
         sfx.ButtonClick = Kit.Clip("button-click");
 
