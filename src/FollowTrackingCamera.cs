@@ -9,12 +9,12 @@ public class FollowTrackingCamera : MonoBehaviour {
 	public bool hasRotated = false;
 	public bool hasZoomed = false;
 
-	const float minDistance = 5.0f;
-	const float maxDistance = 40.0f;
+	const float MIN_DISTANCE = 5.0f;
+	const float MAX_DISTANCE = 40.0f;
+	const float PITCH = 45.0f;
 	private float distance = 20.0f;
 	private float playerDistance = 20.0f;
 	private float yaw = 0.0f;
-	private float pitch = 45.0f;
 
 	void LateUpdate() {
 		if (target == null)
@@ -28,11 +28,11 @@ public class FollowTrackingCamera : MonoBehaviour {
 		// Scrolling over the interface does not zoom.
 		float scroll = Input.GetAxis("Mouse ScrollWheel");
 		if (scroll != 0.0f && UICamera.hoveredObject == null) {
-			distance = Mathf.Clamp(distance - scroll * 10.0f, minDistance, maxDistance);
+			distance = Mathf.Clamp(distance - scroll * 10.0f, MIN_DISTANCE, MAX_DISTANCE);
 			hasZoomed = true;
 		}
 
-		transform.position = target.position + Quaternion.Euler(pitch, yaw, 0.0f) * new Vector3(0.0f, 0.0f, -distance);
+		transform.position = target.position + Quaternion.Euler(PITCH, yaw, 0.0f) * new Vector3(0.0f, 0.0f, -distance);
 		transform.LookAt(target.position);
 	}
 
@@ -53,7 +53,7 @@ public class FollowTrackingCamera : MonoBehaviour {
 		if (target.tag == "Player")
 			playerDistance = distance;
 		target = go.transform;
-		distance = minDistance;
+		distance = MIN_DISTANCE;
 	}
 
 	void FollowPlayer() {

@@ -1,4 +1,5 @@
 using UnityEngine;
+using System.Collections.Generic;
 
 /// <summary>
 /// Hierarchy look-ups that, unlike GameObject.Find, reach inactive children. Each returns null
@@ -39,7 +40,7 @@ public static class Recursive {
 	}
 
 	public static Transform[] FindWithTag(Transform root, string tag) {
-		System.Collections.Generic.List<Transform> found = new System.Collections.Generic.List<Transform>();
+		List<Transform> found = new List<Transform>();
 		foreach (Transform t in root.GetComponentsInChildren<Transform>(true)) {
 			if (t != root && t.tag == tag)
 				found.Add(t);

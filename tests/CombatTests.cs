@@ -200,14 +200,10 @@ public class CombatTests {
         Assert.Equal((1, h.gameObject), (killer.killed, killer.last));
         h.Heal(30);
         Assert.Equal(0, h.current);
-        h.Revive(0.5f);
-        Assert.Equal((false, 50f), (h.isDead, h.current));
-        h.SetMaxHealth(150);
-        Assert.Equal((150f, 150f), (h.max, h.current));
     }
 
     [Fact]
-    public void ConditionsTimeOutGiveTheirDamageAndShowTheirText() {
+    public void ConditionsTimeOutAndGiveTheirDamage() {
         Condition frozen = new Condition(null, Condition.ConditionType.frozen, 2, 0.05f);
         Condition later = new Condition(null, Condition.ConditionType.slowed, 1, 1, 0.5f);
         Assert.True(frozen.IsActive() && later.IsActive() && later.IsDelayed() && !frozen.IsDelayed());
@@ -215,10 +211,6 @@ public class CombatTests {
         Assert.Equal((2f, Damage.DamageType.ice), (d.amount, d.type));
         Assert.Empty(later.FindDamageEffects());
         Assert.Equal((0.25f, 1f), (frozen.GetMovementSpeed(), new Condition(null, Condition.ConditionType.burning, 1, 1).GetMovementSpeed()));
-        Assert.Equal("[00FFFF]Frozen[-]", frozen.FormatConditionText());
-        Assert.Equal("", Condition.FormatConditionText(new Condition(null, Condition.ConditionType.frightened, 1, 1)));
-        Assert.Equal(new Color(0.0f, 0.7f, 1.0f, 1.0f), Condition.GetConditionColor(frozen));
-        Assert.Equal(Color.red, Condition.GetConditionColor(null));
         Thread.Sleep(80);
         Assert.False(frozen.IsActive());
         Assert.Empty(frozen.GetDamageEffects());

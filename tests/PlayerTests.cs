@@ -17,7 +17,7 @@ public class PlayerTests {
         player.SendMessage("Stop");
     }
 
-    // What the brief gives to fight: an object tagged Enemy with Health and a collider on the Agents layer,
+    // An enemy to fight: an object tagged Enemy with Health and a collider on the Agents layer,
     // placed beside the player.
     Health Enemy(float dx, float dz, float hp = 100) {
         GameObject e = new GameObject("Goblin");
