@@ -37,10 +37,13 @@ public class Commands {
             case "hold": Host.Hold(Key(w[1])); break;
             case "release": Host.Release(Key(w[1])); break;
             case "axis": Host.SetAxis(Rest(w, 1, 1), Number(w[w.Length - 1])); break;
-            case "mouse": Host.mousePosition = new Vector3(Number(w[1]), Number(w[2]), 0); break;
-            case "click": UICamera.Click(Find(Rest(w, 1, 0))); break;
+            case "mouse":   // widgets have no place on the stand-in's screen, so the mouse is over none
+                Host.mousePosition = new Vector3(Number(w[1]), Number(w[2]), 0);
+                UICamera.Hover(null);
+                break;
+            case "click": Host.StartPending(); UICamera.Click(Find(Rest(w, 1, 0))); break;
             case "hover": UICamera.Hover(Find(Rest(w, 1, 0))); break;
-            case "pick": Host.Pick(Find(Rest(w, 1, 0))); break;
+            case "pick": Host.StartPending(); Host.Pick(Find(Rest(w, 1, 0))); break;
             case "send":
                 if (w.Length > 3) Find(w[1]).SendMessage(w[2], Argument(w, 3));
                 else Find(w[1]).SendMessage(w[2]);
@@ -100,6 +103,7 @@ public class Commands {
             throw new CommandException("no " + parts[0] + " on " + go.name);
         }
         for (int i = 1; i < parts.Length; i++) {
+            if (value == null) throw new CommandException(parts[i - 1] + " is null: " + spec);
             value = Member(value, parts[i]);
         }
         return value;

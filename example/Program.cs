@@ -12,6 +12,7 @@ public static class Program {
         while (!Host.quit && (line = Console.ReadLine()) != null) {
             commands.Run(line);
         }
+        Host.End();
         return 0;
     }
 

@@ -238,7 +238,7 @@ public class InterfaceTests : IDisposable {
         Animator anim = Play.Get<Animator>("Heldric");
         Transform heldric = anim.transform;
         Host.Hold(KeyCode.Space);
-        Host.Run(0.2f);
+        Host.Frame();
         Assert.True(anim.GetBool("attack"));
         Host.Release(KeyCode.Space);
         Host.Frame();
@@ -398,5 +398,64 @@ public class InterfaceTests : IDisposable {
         RBInput.AddAxis("Horz", "Left", "Right");
         Assert.Equal(0f, RBInput.GetAxis("Horz"));
         Assert.Equal(0f, RBInput.GetAxis("Nothing"));
+    }
+
+    [Fact]
+    public void MusicVolumeSetInTheOptionsIsWrittenAtQuitAndReadOnTheNextStart() {
+        Play.Scene("village");
+        Host.Frame();
+        Click("Interface/OptionsButton");
+        Find(Options + "/Pages/Sound/MusicVolume").SendMessage("SetValue", 0.35f);
+        Host.End();   // quit with the options open
+        Assert.Contains("MusicVolume\t0.35", File.ReadAllText(Path.Combine(Host.dataPath, "PlayerPrefs.txt")));
+        Play.Scene("village");   // the next start
+        Host.Run(3);
+        Assert.Equal(0.35f, MusicControl.Instance.currentVolume);
+        Click("Interface/OptionsButton");
+        Assert.Equal("35%", Play.Get<UILabel>(Options + "/Pages/Sound/MusicVolume/Label").text);
+        NoErrorLine();
+    }
+
+    [Fact]
+    public void HoldingSpaceEntersTheSwordAttackWhoseHitPushesTheDummy() {
+        Play.Scene("sandbox");
+        Host.Frame();
+        Host.Hold(KeyCode.Space);
+        Host.Run(0.2f);
+        Assert.True(Play.Get<Animator>("Heldric").GetCurrentAnimatorStateInfo(0).IsTag("attack"));
+        Assert.Equal(Vector3.zero, Play.Get<Rigidbody>("Dummy").velocity);
+        Host.Run(0.4f);
+        Host.Release(KeyCode.Space);
+        Assert.True(Play.Get<Rigidbody>("Dummy").velocity.z > 0.5f);
+        NoErrorLine();
+    }
+
+    [Fact]
+    public void ArrowAndLetterKeysSwitchTheOptionsTabsThroughTheHorizontalButton() {
+        Play.Scene("village");
+        Host.Frame();
+        Click("Interface/OptionsButton");
+        Key(KeyCode.RightArrow);
+        Assert.True(Find(Options + "/Pages/Keys").activeSelf);
+        Key(KeyCode.A);
+        Assert.True(Find(Options + "/Pages/Sound").activeSelf);
+        NoErrorLine();
+    }
+
+    [Fact]
+    public void TypedCommandsGoOnPastANullStartWhatTheyPickAndLeaveTheHoverWithTheMouse() {
+        StringWriter output = new StringWriter();
+        Commands commands = new Commands(output);
+        Play.Scene("village");
+        Host.Frame();
+        commands.Run("get Plots/Plot1 Plot.plotBuilding.name");
+        Assert.Equal("plotBuilding is null: Plot.plotBuilding.name", output.ToString().Trim());
+        commands.Run("key B");
+        commands.Run("pick Plots/Plot1");
+        Assert.True(Find("Windows/BuildWindow").activeSelf);
+        commands.Run("hover Interface/OptionsButton");
+        commands.Run("mouse 500 300");
+        Assert.Null(UICamera.hoveredObject);
+        NoErrorLine();
     }
 }

@@ -241,12 +241,14 @@ static class InterfaceScenes {
     public static void Sandbox() {
         Kit.Ground(200, 20);
 
-        // Heldric: AIMaster reads the keys into his Animator; his voice and footsteps play their clips; his sword's
-        // animation event OnMeleeHit pushes the dummy and leaves a short-lived spark.
+        // Heldric: AIMaster reads the keys into his Animator, whose "attack" bool enters the sword attack; his voice
+        // and footsteps play their clips; the attack's event OnMeleeHit pushes the dummy and leaves a short-lived spark.
         GameObject rig = Kit.Obj("Heldric", null, "Untagged", "Agents");
         Animator heldric = rig.AddComponent<Animator>();
         heldric.AddState("movement.locomotion", "idle", 1);
         heldric.AddState("movement.attackSword", "attack", 1);
+        heldric.EnterWhile("movement.attackSword", "attack");
+        heldric.AddEvent("movement.attackSword", "OnMeleeHit", 0.5f);
         rig.AddComponent<AIMaster>();
         rig.AddComponent<AudioSource>();
         rig.AddComponent<ToonAudio>().clips.die = new[] { Kit.Clip("heldric-die", 1.5f) };

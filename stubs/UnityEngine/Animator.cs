@@ -1,6 +1,6 @@
 // Stand-in for UnityEngine's Animator, AnimatorStateInfo and Avatar (Unity 4 Mecanim API): a parameter
-// store and one layer of named, tagged states given by the host; no parameter transitions are evaluated, a
-// played state only returns to the first.
+// store and one layer of named, tagged states given by the host. A state may be entered while a bool parameter
+// is true and may send animation events; a state other than the first plays once and returns to the first.
 using System;
 using System.Collections.Generic;
 using System.Text;
@@ -41,6 +41,10 @@ namespace UnityEngine {
         List<string> stateNames = new List<string>();
         List<string> stateTags = new List<string>();
         List<float> stateLengths = new List<float>();
+        List<string> stateBools = new List<string>();   // the bool parameter that enters each state, or null
+        List<int> eventStates = new List<int>();
+        List<string> eventFunctions = new List<string>();
+        List<float> eventTimes = new List<float>();
 
         [NonSerialized] int current;
         [NonSerialized] float time;
@@ -54,6 +58,19 @@ namespace UnityEngine {
             stateNames.Add(name);
             stateTags.Add(tag);
             stateLengths.Add(length);
+            stateBools.Add(null);
+        }
+
+        // Host call: the state is entered, from its start, while the bool parameter is true and another state plays.
+        public void EnterWhile(string stateName, string boolName) {
+            stateBools[stateNames.IndexOf(stateName)] = boolName;
+        }
+
+        // Host call: an animation event; function is sent to this object when the state's time passes time (s).
+        public void AddEvent(string stateName, string function, float time) {
+            eventStates.Add(stateNames.IndexOf(stateName));
+            eventFunctions.Add(function);
+            eventTimes.Add(time);
         }
 
         // FNV-1a over the UTF-8 bytes: the same number for the same name, always.
@@ -145,11 +162,24 @@ namespace UnityEngine {
 
         internal static void StepAll(float dt) {
             foreach (Animator a in Engine.Live<Animator>()) {
+                float before = a.time;
                 a.time += dt;
+                for (int i = 0; i < a.eventStates.Count; i++) {
+                    if (a.eventStates[i] == a.current && before <= a.eventTimes[i] && a.eventTimes[i] < a.time) {
+                        a.SendMessage(a.eventFunctions[i]);
+                    }
+                }
                 // A state other than the first plays once and goes back to the first, as its exit-time transition does.
                 if (a.current > 0 && a.current < a.stateLengths.Count && a.time >= a.stateLengths[a.current]) {
                     a.current = 0;
                     a.time = 0f;
+                }
+                for (int i = 0; i < a.stateBools.Count; i++) {
+                    if (i != a.current && a.stateBools[i] != null && a.GetBool(a.stateBools[i])) {
+                        a.current = i;
+                        a.time = 0f;
+                        break;
+                    }
                 }
             }
         }

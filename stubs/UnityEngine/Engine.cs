@@ -148,7 +148,7 @@ namespace UnityEngine {
 
         // Calls the named method (or only the pending Starts, for null) on every live script. Start runs in the
         // Starts phase or just before the first Update; FixedUpdate and LateUpdate wait for it.
-        static void CallAll(string method) {
+        internal static void CallAll(string method) {
             foreach (GameObject go in objects.ToArray()) {
                 if (go.destroyed || !go.activeInHierarchy) continue;
                 foreach (Component c in go.components.ToArray()) {
@@ -211,13 +211,18 @@ namespace UnityEngine {
 
         internal static void LoadScene(string name) {
             if (!scenes.TryGetValue(name, out Action build)) throw new ArgumentException("No scene named '" + name + "' is registered.");
+            Unload();
+            levelName = name;
+            Time.levelStart = Time.now;
+            Build(build);
+        }
+
+        // The scene's objects are destroyed (OnDisable, OnDestroy).
+        internal static void Unload() {
             for (int guard = 0; guard < 10 && objects.Count > 0; guard++)
                 foreach (GameObject go in objects.ToArray())
                     if (!go.destroyed && go.transform.parentField is null) DestroyTree(go);
             pendingDestroys.RemoveAll(p => p.obj.destroyed);
-            levelName = name;
-            Time.levelStart = Time.now;
-            Build(build);
         }
 
         internal static void Build(Action build) {

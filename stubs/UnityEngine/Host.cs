@@ -42,6 +42,16 @@ namespace UnityEngine {
 
         public static void Frame() { Engine.Frame(); }
 
+        // The run ends (Application.Quit, quit, the end of input) as Unity quits: the scene's objects are destroyed
+        // (OnDisable, OnDestroy), then PlayerPrefs are written.
+        public static void End() {
+            Engine.Unload();
+            PlayerPrefs.Save();
+        }
+
+        // Runs the Starts still pending, as Unity has done before an object it just enabled takes input.
+        public static void StartPending() { Engine.CallAll(null); }
+
         public static void Run(float seconds) {
             int frames = (int)Math.Round(seconds / Engine.fixedDeltaTime);
             for (int i = 0; i < frames && !quit; i++) Engine.Frame();

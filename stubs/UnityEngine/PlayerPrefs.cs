@@ -1,6 +1,6 @@
 // Stand-in for UnityEngine.PlayerPrefs (Unity 4 API): kept in memory, loaded on first use from and written by
-// Save to Path.Combine(Host.dataPath, "PlayerPrefs.txt"): one "type key value" line a key (i, f or s, then
-// key and value separated by tabs, with \\, \t, \n and \r escaped).
+// Save and when the run ends (Host.End) to Path.Combine(Host.dataPath, "PlayerPrefs.txt"): one "type key
+// value" line a key (i, f or s, then key and value separated by tabs, with \\, \t, \n and \r escaped).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
