@@ -443,6 +443,18 @@ public class InterfaceTests : IDisposable {
     }
 
     [Fact]
+    public void F11SwitchesTheScreenLogoWhileTheInterfaceIsHidden() {
+        Play.Scene("village");
+        Host.Frame();
+        ScreenLogo logo = Camera.main.GetComponent<ScreenLogo>();
+        Assert.False(logo.enabled);
+        Key(KeyCode.F11);
+        Assert.True(logo.enabled);
+        Key(KeyCode.F11);
+        Assert.False(logo.enabled);
+    }
+
+    [Fact]
     public void TypedCommandsGoOnPastANullStartWhatTheyPickAndLeaveTheHoverWithTheMouse() {
         StringWriter output = new StringWriter();
         Commands commands = new Commands(output);

@@ -270,19 +270,22 @@ public class WaveTests {
     }
 
     [Fact]
-    public void CameraZoomsWithTheWheelAndTogglesTheMapCamera() {
+    public void F3TogglesTheMapCameraAndItsFadeAndRightShiftPlaysItsTween() {
         Play.Scene("village");
-        FollowTrackingCamera cam = Camera.main.GetComponent<FollowTrackingCamera>();
+        GameObject mapShot = Host.FindPath("MapShotCamera");
+        Camera ui = Host.FindPath("Interface/Camera").GetComponent<Camera>();
         Host.Frame();
-        Vector3 far = cam.transform.position - cam.target.position;
-        Host.SetAxis("Mouse ScrollWheel", 1);
-        Host.Frame();
-        Host.SetAxis("Mouse ScrollWheel", 0);
-        Assert.True(cam.hasZoomed);
-        Assert.True((cam.transform.position - cam.target.position).magnitude < far.magnitude);
-        Assert.False(cam.ToggleMapCamera());
-        Assert.True(Host.FindPath("MapShotCamera").activeSelf);
-        Assert.True(cam.ToggleMapCamera());
+        Host.Hold(KeyCode.RightShift);
+        Host.Press(KeyCode.F3);
+        Host.Run(0.04f);
+        Assert.True(mapShot.activeSelf && !ui.enabled && mapShot.GetComponent<iTweenEvent>().playing);
+        Host.Press(KeyCode.F3);
+        Host.Run(0.04f);
+        Assert.True(!mapShot.activeSelf && ui.enabled && !mapShot.GetComponent<iTweenEvent>().playing);
+        Host.Press(KeyCode.F3);
+        Host.Run(1.5f);
+        Host.Release(KeyCode.RightShift);
+        Assert.InRange(mapShot.transform.position.y, 61f, 99f);   // flying down from its place
     }
 
     [Fact]

@@ -17,9 +17,17 @@ public static partial class Scenes {
         GameObject player = Host.FindPath("Player");
         GameObject camera = Host.FindPath("Main Camera");
         camera.AddComponent<FollowTrackingCamera>().target = player.transform;
+        camera.AddComponent<ScreenLogo>().enabled = false;
         GameObject mapShot = Kit.Obj("MapShotCamera", null, 0, 100, 0);
         mapShot.transform.LookAt(Vector3.zero);
         mapShot.AddComponent<Camera>().cullingMask = 1 << LayerMask.NameToLayer("Terrain");
+        // The map camera's fly-down that F3 plays with RightShift, and its shot's fade.
+        TweenPosition fly = mapShot.AddComponent<TweenPosition>();
+        fly.from = mapShot.transform.position;
+        fly.to = new Vector3(0, 60, 0);
+        fly.duration = 3;
+        fly.enabled = false;
+        mapShot.AddComponent<iTweenEvent>();
         mapShot.SetActive(false);
         Kit.Obj("OverviewCamera").AddComponent<CameraController>().target = player;
 
