@@ -274,6 +274,7 @@ public class BuildWindow : MonoBehaviour {
 		buildingCostLabel.text = "[FFFFFF]Cost[-] N/A";
 
 		if ( newBuilding == null || selectedPlot == null ) {		// If building was destroyed, just clear the text field
+			buildButton.SetActive( false );
 			return;
 		}
 

@@ -243,4 +243,19 @@ public class BuildingTests {
         Assert.Equal(Color.white, art.material.color);
         Assert.Single(art.materials);
     }
+
+    [Fact]
+    public void APlotWithNoBuildingInTheFilterShowsNoBuildButton() {
+        Village(1000);
+        Click("HUD/BuildButton");
+        Host.Frame();
+        Host.Pick(Host.FindPath("Plots/Plot1"));
+        Host.Frame();
+        Assert.True(Host.FindPath("Windows/BuildWindow/BuildButton").activeSelf);
+        Click("Windows/BuildWindow/Filters/Production");
+        Click("Windows/BuildWindow/CloseButton");
+        Host.Pick(Host.FindPath("Plots/Wall"));
+        Assert.Empty(Listed(Host.FindPath("Windows/BuildWindow/BuildAreaPanel/Table").transform));
+        Assert.False(Host.FindPath("Windows/BuildWindow/BuildButton").activeSelf);
+    }
 }
