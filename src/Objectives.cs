@@ -3,8 +3,9 @@ using System.Collections;
 using System.Collections.Generic;
 
 /// <summary>
-/// The map's ordered objectives (on "TownCenter"). current is the first one not complete; the list
-/// window shows them all, and the victory window opens when the last one completes.
+/// The map's ordered objectives (on "TownCenter"). current is the first one not complete (a blank one
+/// once all are, so endless mode reads no objective); the list window shows them all, and the victory
+/// window opens when the last one completes.
 /// </summary>
 public class Objectives : MonoBehaviour {
 
@@ -36,7 +37,7 @@ public class Objectives : MonoBehaviour {
 	private int startKegKills;
 
 	public ObjectiveItem current {
-		get { return currentID < objectiveList.Count ? objectiveList[currentID] : null; }
+		get { return currentID < objectiveList.Count ? objectiveList[currentID] : new ObjectiveItem(); }
 	}
 
 	public bool isAllCompleted {

@@ -304,4 +304,21 @@ public class WaveTests {
         Play.Scene("main-menu");
         Assert.False(AchievementMaster.FindAchievement("Ebenezer Scrooge").isComplete);
     }
+
+    [Fact]
+    public void EndlessModeAfterVictoryKeepsTheWavesComing() {
+        Play.Scene("village");
+        Objectives o = Goals();
+        MobSpawner s = Spawner();
+        Host.Frame();
+        for (int i = 0; i < 7; i++) o.CompleteObjective(i);
+        UICamera.Click(Host.FindPath("Windows/VictoryWindow/EndlessButton"));
+        for (int i = 0; i < 2; i++) {
+            s.SpawnNow();
+            Host.Run(1.1f);
+            EndWave(s);
+        }
+        Assert.Equal(2, s.wave);
+        Assert.True(s.secondsUntilWave > 0);
+    }
 }
