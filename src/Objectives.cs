@@ -94,6 +94,15 @@ public class Objectives : MonoBehaviour {
 	}
 
 	/// <summary>
+	/// The tips question's No button also sends OnDisableTips here: without tips the tutorial does
+	/// not complete its two guidance objectives, so they complete here and the rest carry on.
+	/// </summary>
+	void OnDisableTips() {
+		CompleteObjective(0);
+		CompleteObjective(1);
+	}
+
+	/// <summary>
 	/// The objective button: opens the list with each title and its state, or closes it.
 	/// </summary>
 	void ToggleObjectiveList() {

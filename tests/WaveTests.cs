@@ -244,6 +244,8 @@ public class WaveTests {
         Assert.False(Host.FindPath("Center/AskForTips").activeSelf);
         Assert.True(town.coins >= coins + 1500);
         Assert.Equal(4, player.KegAmmo);
+        // The two objectives only the tips complete are done, so the build step is current.
+        Assert.Equal(2, Goals().currentID);
     }
 
     [Fact]

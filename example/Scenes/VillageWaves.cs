@@ -59,7 +59,11 @@ public static partial class Scenes {
         GameObject ask = Kit.Obj("AskForTips", center);
         Kit.Obj("Question", ask).AddComponent<UILabel>().text = "Would you like tips while you play?";
         Button(ask, "YesButton", "Yes", "Center", "EnableObject").GetComponent<UIFindAndSendMessageOnClick>().parm = "none";
-        Button(ask, "NoButton", "No", "Tutorial", "OnDisableTips");
+        // No also tells the objectives, which complete the two that only the tips complete.
+        UIFindAndSendMessageOnClick no = Button(ask, "NoButton", "No", "Tutorial", "OnDisableTips").AddComponent<UIFindAndSendMessageOnClick>();
+        no.objectName = "TownCenter";
+        no.message = "OnDisableTips";
+        no.parm = "";
         ask.SetActive(false);
         GameObject kegCam = Kit.Obj("KegKillCam", hud);
         kegCam.AddComponent<UILabel>().text = "Keg kill!";
