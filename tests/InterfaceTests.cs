@@ -399,4 +399,21 @@ public class InterfaceTests : IDisposable {
         Assert.Equal(0f, RBInput.GetAxis("Horz"));
         Assert.Equal(0f, RBInput.GetAxis("Nothing"));
     }
+
+    [Fact]
+    public void VictoryPlaysTheEndingThenLeavesTheWindowsChoicesOpen() {
+        Play.Scene("village");
+        Host.Frame();
+        Objectives o = Play.Get<Objectives>("TownCenter");
+        for (int i = 0; i < 7; i++) o.CompleteObjective(i);
+        Host.Run(2);
+        Assert.True(Find("Ending/Victory").activeSelf);
+        Host.Run(8);
+        Assert.Equal("village", Application.loadedLevelName);
+        Assert.False(Find("Ending/Victory").activeSelf);
+        Click("Windows/VictoryWindow/EndlessButton");
+        // The cutscene's own windows are gone with it, so build mode opens again.
+        Assert.Equal(0, WindowManager.Instance.GetWindowCount());
+        NoErrorLine();
+    }
 }

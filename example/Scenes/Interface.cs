@@ -76,11 +76,18 @@ static class InterfaceScenes {
         load.objectName = "Interface/Menus/Options/Pages/Keys";
         load.message = "LoadKeyMap";
 
-        // The ending: when the town hears it has won, its cutscene plays and the game starts over.
+        // The ending: the victory window starts its cutscene when it opens. The cutscene removes itself once its
+        // message has faded (1 s, 4 s shown, 1 s fade), before its end would load Intro, and so leads back to the
+        // window and its choices; its Skip (F10) still starts the game over.
         GameObject ending = Kit.Obj("Ending");
         GameObject cutscene = Cutscene(ending, "Intro", Shot(Message(ending, "Victory", "The village is safe, for now."), null, null, 4));
         ending.AddComponent<EnableCutscene>().cutsceneGO = cutscene;
+        cutscene.AddComponent<AutoDestruct>().destroyTimeSecs = 6.5f;
         cutscene.SetActive(false);
+        SendMessageOnEnable won = Host.FindPath("Windows/VictoryWindow").AddComponent<SendMessageOnEnable>();
+        won.notifyObject = ending;
+        won.function = "OnFTW";
+        won.text = "won";
     }
 
     // Music with two calm tracks, a tense one with intro and outro, a battle one with an outro, and a heartbeat.
