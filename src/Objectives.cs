@@ -3,8 +3,9 @@ using System.Collections;
 using System.Collections.Generic;
 
 /// <summary>
-/// The map's ordered objectives (on "TownCenter"). current is the first one not complete; the list
-/// window shows them all, and the victory window opens when the last one completes.
+/// The map's ordered objectives (on "TownCenter"). current is the first one not complete (a blank one
+/// once all are, so endless mode reads no objective); the list window shows them all, and the victory
+/// window opens when the last one completes.
 /// </summary>
 public class Objectives : MonoBehaviour {
 
@@ -36,7 +37,7 @@ public class Objectives : MonoBehaviour {
 	private int startKegKills;
 
 	public ObjectiveItem current {
-		get { return currentID < objectiveList.Count ? objectiveList[currentID] : null; }
+		get { return currentID < objectiveList.Count ? objectiveList[currentID] : new ObjectiveItem(); }
 	}
 
 	public bool isAllCompleted {
@@ -90,6 +91,15 @@ public class Objectives : MonoBehaviour {
 		if (isAllCompleted) {
 			victoryWindow.SetActive(true);
 		}
+	}
+
+	/// <summary>
+	/// The tips question's No button also sends OnDisableTips here: without tips the tutorial does
+	/// not complete its two guidance objectives, so they complete here and the rest carry on.
+	/// </summary>
+	void OnDisableTips() {
+		CompleteObjective(0);
+		CompleteObjective(1);
 	}
 
 	/// <summary>

@@ -244,6 +244,8 @@ public class WaveTests {
         Assert.False(Host.FindPath("Center/AskForTips").activeSelf);
         Assert.True(town.coins >= coins + 1500);
         Assert.Equal(4, player.KegAmmo);
+        // The two objectives only the tips complete are done, so the build step is current.
+        Assert.Equal(2, Goals().currentID);
     }
 
     [Fact]
@@ -306,5 +308,22 @@ public class WaveTests {
         AchievementMaster.ResetAll();
         Play.Scene("main-menu");
         Assert.False(AchievementMaster.FindAchievement("Ebenezer Scrooge").isComplete);
+    }
+
+    [Fact]
+    public void EndlessModeAfterVictoryKeepsTheWavesComing() {
+        Play.Scene("village");
+        Objectives o = Goals();
+        MobSpawner s = Spawner();
+        Host.Frame();
+        for (int i = 0; i < 7; i++) o.CompleteObjective(i);
+        UICamera.Click(Host.FindPath("Windows/VictoryWindow/EndlessButton"));
+        for (int i = 0; i < 2; i++) {
+            s.SpawnNow();
+            Host.Run(1.1f);
+            EndWave(s);
+        }
+        Assert.Equal(2, s.wave);
+        Assert.True(s.secondsUntilWave > 0);
     }
 }
