@@ -77,6 +77,8 @@ public class PlayerMaster : MonoBehaviour {
 	}
 
 	void Update() {
+		// Below half health the heartbeat grows louder as the wounds deepen: at a quarter it plays at half volume.
+		MusicControl.Heartbeat(isDead ? 0.0f : 1.0f - 2.0f * health.current / health.max);
 		if (isDead)
 			return;
 		Controls();
@@ -191,10 +193,12 @@ public class PlayerMaster : MonoBehaviour {
 
 	void OnWaveStart() {
 		SetBuilding(false);
+		MusicControl.Instance.CrossFadeRandomTrack(MusicControl.TrackType.battle);
 	}
 
 	void OnWaveEnd() {
 		KegAmmo = Mathf.Max(KegAmmo, TownCenter.Instance.population - KegCount);
+		MusicControl.Instance.CrossFadeRandomTrack(MusicControl.TrackType.ambient);
 	}
 
 	void OnCast(Skill skill) {
@@ -203,7 +207,7 @@ public class PlayerMaster : MonoBehaviour {
 		if (skill.canTarget == Skill.TargetTypes.player || skill.canTarget == Skill.TargetTypes.self) {
 			skill.SpawnFX(gameObject);
 			health.OnDamage(new Hit(gameObject, skill.damage));
-		} else if (target == null) {
+		} else if (target == null || Vector3.Distance(transform.position, target.transform.position) > skill.range) {
 			return;
 		} else if (skill.projectileSpeed > 0) {
 			// Fired from chest height at the target's chest.
@@ -220,8 +224,20 @@ public class PlayerMaster : MonoBehaviour {
 
 	void Pickup(GameObject go) {
 		Item item = ItemPickup.GetItem(go);
-		if (item != null)
+		if (item != null) {
 			items.Add(item);
+			// Its damages join the player's hit; its other attributes raise the player's values of the same name.
+			List<Damage> damages = new List<Damage>(baseHit.damageArray);
+			damages.AddRange(item.GetDamageArray());
+			baseHit.damageArray = damages.ToArray();
+			health.max += item.GetAttribValue(ItemAttribTypes.health);
+			energy.max += item.GetAttribValue(ItemAttribTypes.energy);
+			movement.speedScale += item.GetAttribValue(ItemAttribTypes.speed);
+			foreach (ItemAttrib attrib in item._attribList) {
+				if (attrib.type == ItemAttribTypes.resist)
+					health.resistances[(int)attrib.damageType] += attrib.amount;
+			}
+		}
 		Destroy(go);
 	}
 }

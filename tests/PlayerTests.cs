@@ -196,7 +196,7 @@ public class PlayerTests {
         Assert.Equal(health.max, health.current);
 
         Away();
-        Health goblin = Enemy(0, 10);
+        Health goblin = Enemy(0, 4);
         ClickOn(goblin);
         Click("QB1");   // Tainted Soil
         GameObject area = Host.FindPath("Tainted Soil");
@@ -262,5 +262,65 @@ public class PlayerTests {
         Assert.True(player.SetBuilding(true));
         TownCenter.Instance.WaveStart();
         Assert.Equal(PlayerMaster.State.idle, player.myState);
+    }
+
+    [Fact]
+    public void PickedUpItemsJoinTheHitAndRaiseThePlayersValues() {
+        ClickOn(Host.FindPath("Pickups").transform.GetChild(0).position);
+        Host.Run(3);
+        Away();
+        Health goblin = Enemy(1.5f, 0);
+        goblin.resistances[(int)Damage.DamageType.fire] = 1;
+        ClickOn(goblin);
+        Assert.Equal(83, goblin.current);   // 10 + 5 physical + 3 fire less 1
+
+        GameObject ring = new GameObject("Ring");
+        Item item = ring.AddComponent<ItemGO>()._item = new Item();
+        item._attribList.Add(new ItemAttrib { type = ItemAttribTypes.health, amount = 20 });
+        item._attribList.Add(new ItemAttrib { type = ItemAttribTypes.energy, amount = 10 });
+        item._attribList.Add(new ItemAttrib { type = ItemAttribTypes.speed, amount = 0.5f });
+        item._attribList.Add(new ItemAttrib { type = ItemAttribTypes.resist, damageType = Damage.DamageType.ice, amount = 4 });
+        player.SendMessage("Pickup", ring);
+        Health health = player.GetComponent<Health>();
+        Assert.Equal(120, health.max);
+        Assert.Equal(110, Energy().max);
+        Assert.Equal(1.5f, player.GetComponent<AIMovement>().speedScale);
+        Assert.Equal(4, health.GetResistance(Damage.DamageType.ice));
+        Assert.Equal(0, health.GetResistance(Damage.DamageType.physical));
+    }
+
+    [Fact]
+    public void TargetedCastBeyondTheSkillRangeIsRefused() {
+        Away();
+        Health goblin = Enemy(0, 9);
+        ClickOn(goblin);
+        Click("QB2");   // Fireball, range 5
+        Assert.Equal(100, Energy().current, 0);
+        Assert.True(Play.Get<UIButton>("HUD/QuickBar/QB2").isEnabled);
+
+        goblin.transform.position = player.transform.position + new Vector3(0, 0, 4);
+        Click("QB2");
+        Assert.Equal(85, Energy().current, 0);
+        Assert.NotNull(Host.FindPath("FireballFX(Clone)"));
+    }
+
+    [Fact]
+    public void HeartbeatFollowsTheWoundsAndStopsWhenHealedOrDead() {
+        Health health = player.GetComponent<Health>();
+        AudioSource beat = Play.Get<AudioSource>("Music/Heartbeat");
+        health.current = health.max / 4;
+        Host.Frame();
+        Assert.True(beat.isPlaying);
+        Assert.Equal(0.5f, beat.volume, 2);
+        Click("QB10");   // Heal
+        Host.Frame();
+        Assert.False(beat.isPlaying);
+
+        health.current = 10;
+        Host.Frame();
+        Assert.True(beat.isPlaying);
+        health.OnDamage(new Hit(1000));
+        Host.Frame();
+        Assert.False(beat.isPlaying);
     }
 }

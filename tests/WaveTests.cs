@@ -304,4 +304,17 @@ public class WaveTests {
         Play.Scene("main-menu");
         Assert.False(AchievementMaster.FindAchievement("Ebenezer Scrooge").isComplete);
     }
+
+    [Fact]
+    public void MusicTurnsToBattleForAWaveAndBackToAmbientAfterIt() {
+        Play.Scene("village");
+        Host.Run(1);
+        MusicControl music = Play.Get<MusicControl>("Music");
+        Spawner().SpawnNow();
+        Host.Run(1.1f);
+        Assert.True(Spawner().IsSpawning);
+        Assert.Equal(MusicControl.TrackType.battle, music.GetCurrentTrackType());
+        EndWave(Spawner());
+        Assert.Equal(MusicControl.TrackType.ambient, music.GetCurrentTrackType());
+    }
 }
