@@ -36,6 +36,7 @@ public class Commands {
             case "key": Host.Press(Key(w[1])); Host.Frame(); Host.Frame(); break;   // down one frame, up the next
             case "hold": Host.Hold(Key(w[1])); break;
             case "release": Host.Release(Key(w[1])); break;
+            case "dclick": w[0] = "click"; Execute(w); Execute(w); break;   // two clicks at once
             case "axis": Host.SetAxis(Rest(w, 1, 1), Number(w[w.Length - 1])); break;
             case "mouse": Host.mousePosition = new Vector3(Number(w[1]), Number(w[2]), 0); break;
             case "click": UICamera.Click(Find(Rest(w, 1, 0))); break;

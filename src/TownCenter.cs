@@ -922,7 +922,6 @@ public class TownCenter : MonoBehaviour {
         // from now.
         int incomeChange = (int)(Mathf.Floor(changePerSec * (1.0f + buildingAttributeValues[(int)BuildingAttribute.AttributeType.bonus_coin_rate])) * population * 1.25f);
         coins += incomeChange;
-        totalCoins += incomeChange;
         lastIncomeTime = Time.time;
 
         if (plots.sellSound != null) {

@@ -399,4 +399,29 @@ public class InterfaceTests : IDisposable {
         Assert.Equal(0f, RBInput.GetAxis("Horz"));
         Assert.Equal(0f, RBInput.GetAxis("Nothing"));
     }
+
+    [Fact]
+    public void VillageHUDShowsTheTownAndADoubleClickOnTheWaveTimerStartsTheWave() {
+        Play.Scene("village");
+        Host.Run(2);
+        TownCenter town = TownCenter.Instance;
+        MobSpawner spawner = Play.Get<MobSpawner>("MobMaster");
+        GameObject timer = Find("HUD/VillageHUD");
+        Assert.InRange(int.Parse(timer.GetComponent<UILabel>().text.TrimEnd('s')), 176, 179);   // first wave at 180 s
+        Assert.Equal("3/0", Play.Get<UILabel>("HUD/VillageHUD/Population").text);
+        Assert.Equal(town.coins + " (+0)", Play.Get<UILabel>("HUD/VillageHUD/Coins").text);
+
+        int coins = town.coins, total = town.totalCoins;
+        UICamera.Click(timer);
+        Assert.Equal(coins, town.coins);   // one click does nothing
+        UICamera.Click(timer);
+        int bonus = town.coins - coins;
+        Assert.True(bonus > 0);
+        Assert.Equal(total + bonus, town.totalCoins);
+        Assert.Equal(town.coins + " (+" + bonus + ")", Play.Get<UILabel>("HUD/VillageHUD/Coins").text);
+        Host.Run(1.1f);
+        Assert.True(spawner.IsSpawning);
+        Assert.Equal("0s", timer.GetComponent<UILabel>().text);
+        NoErrorLine();
+    }
 }

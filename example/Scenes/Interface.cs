@@ -29,6 +29,12 @@ static class InterfaceScenes {
         Label(ui, "Version", "").gameObject.AddComponent<VersionLabel>();
         Help(ui);
 
+        // The village HUD is the wave timer (a double click starts the wave now) with the coins and population.
+        VillageHUD hud = Label(GameObject.Find("HUD"), "VillageHUD", "").gameObject.AddComponent<VillageHUD>();
+        hud.waveLabel = hud.GetComponent<UILabel>();
+        hud.coinsLabel = Label(hud.gameObject, "Coins", "");
+        hud.populationLabel = Label(hud.gameObject, "Population", "");
+
         GameObject menus = UI("Menus", ui);
         menus.AddComponent<ToggleObjectGroup>();
         GameObject open = Button(ui, "OptionsButton", "Options", menus, "EnableObject", "Options");
