@@ -326,4 +326,17 @@ public class WaveTests {
         Assert.Equal(2, s.wave);
         Assert.True(s.secondsUntilWave > 0);
     }
+
+    [Fact]
+    public void MusicTurnsToBattleForAWaveAndBackToAmbientAfterIt() {
+        Play.Scene("village");
+        Host.Run(1);
+        MusicControl music = Play.Get<MusicControl>("Music");
+        Spawner().SpawnNow();
+        Host.Run(1.1f);
+        Assert.True(Spawner().IsSpawning);
+        Assert.Equal(MusicControl.TrackType.battle, music.GetCurrentTrackType());
+        EndWave(Spawner());
+        Assert.Equal(MusicControl.TrackType.ambient, music.GetCurrentTrackType());
+    }
 }
