@@ -51,6 +51,10 @@ public class Objectives : MonoBehaviour {
 	IEnumerator Start() {
 		spawner = GameObject.Find("MobMaster").GetComponent<MobSpawner>();
 		player = GameObject.Find("Player").GetComponent<PlayerMaster>();
+		// Challenge mode plays without tips, as if they were declined.
+		if (CampaignMap.gameMode == CampaignMap.GameMode.Challenge) {
+			OnDisableTips();
+		}
 		// Once a second the current objective is checked against what has happened in play.
 		while (!isAllCompleted) {
 			if (IsDone(current)) {

@@ -112,6 +112,7 @@ public class WaveTests {
             s.SpawnNow();
             // One goblin a frame.
             Host.Run(4.5f);
+            Assert.Equal(2, Goals().currentID);   // Challenge has no tips, so the guidance objectives are done
         } finally {
             CampaignMap.gameMode = CampaignMap.GameMode.Normal;
         }
