@@ -5,7 +5,7 @@ public class AIAnimal : AIMind
 {
     public override void OnDie(GameObject killedBy)
     {
-        if(killedBy.tag == "Player" || killedBy.tag == "Villager") {
+        if(killedBy != null && (killedBy.tag == "Player" || killedBy.tag == "Villager")) {
             TownCenter.Instance.coins += coinValue;
         }
         base.OnDie(killedBy);

@@ -1,4 +1,5 @@
 using UnityEngine;
+using System.Collections;
 using System.Collections.Generic;
 
 /// <summary>
@@ -32,6 +33,7 @@ public class AIMind : MonoBehaviour {
 	public int arrowCount = 0;
 	public WeaponType myWeapon = WeaponType.punch;
 	public int myLevel = 1;
+	public List<Condition> conditions = new List<Condition>();
 
 	protected NavMeshAgent myAgent;
 	private Health myHealth;
@@ -44,6 +46,7 @@ public class AIMind : MonoBehaviour {
 	private WorkZone myZone;
 	private float workEndTime;				// 0 while still walking to the zone
 	private float lastImpactTime;
+	private float speedFactor = 1.0f;		// The worst movement factor of our conditions
 
 	void Awake() {
 		myAgent = GetComponent<NavMeshAgent>();
@@ -64,7 +67,8 @@ public class AIMind : MonoBehaviour {
 	}
 
 	void Update() {
-		if (myHealth.isDead)
+		// Paralysed or frozen stiff, it neither moves nor fights.
+		if (myHealth.isDead || speedFactor < 0.01f)
 			return;
 
 		if (myState == State.attack) {
@@ -100,7 +104,7 @@ public class AIMind : MonoBehaviour {
 		Vector3 targetPos = myTarget.transform.position;
 		bool isRanged = myWeapon == WeaponType.bow && arrowCount > 0;
 		if (Vector3.Distance(transform.position, targetPos) > (isRanged ? rangedRange : MELEE_RANGE)) {
-			myAgent.speed = maxSpeed;
+			myAgent.speed = maxSpeed * speedFactor;
 			myAgent.SetDestination(targetPos);
 			return;
 		}
@@ -109,8 +113,13 @@ public class AIMind : MonoBehaviour {
 		if (Time.time < lastAttackTime + ATTACK_DELAY)
 			return;
 		lastAttackTime = Time.time;
-		if (isRanged)
+		if (isRanged) {
 			arrowCount--;
+			// The arrow in the quiver, if there is one, flies at the target's chest.
+			Arrow arrow = GetComponentInChildren<Arrow>();
+			if (arrow != null)
+				arrow.Shoot(targetPos + Vector3.up);
+		}
 		myTarget.SendMessage("OnDamage", baseHit);
 	}
 
@@ -140,7 +149,7 @@ public class AIMind : MonoBehaviour {
 				myZone = zone;
 				workEndTime = 0.0f;
 				myState = State.work;
-				myAgent.speed = maxSpeed * 0.5f;
+				myAgent.speed = maxSpeed * 0.5f * speedFactor;
 				myAgent.SetDestination(zone.standPoint);
 				return true;
 			}
@@ -159,7 +168,7 @@ public class AIMind : MonoBehaviour {
 		point.x += Random.Range(-roamRadius, roamRadius);
 		point.z += Random.Range(-roamRadius, roamRadius);
 		myState = State.roam;
-		myAgent.speed = maxSpeed * 0.5f;
+		myAgent.speed = maxSpeed * 0.5f * speedFactor;
 		myAgent.SetDestination(point);
 	}
 
@@ -182,7 +191,7 @@ public class AIMind : MonoBehaviour {
 
 	public void SetDestination(Vector3 point) {
 		myState = State.move;
-		myAgent.speed = maxSpeed;
+		myAgent.speed = maxSpeed * speedFactor;
 		myAgent.SetDestination(point);
 	}
 
@@ -243,6 +252,57 @@ public class AIMind : MonoBehaviour {
 
 	void GiveBow() {
 		SetWeapon(WeaponType.bow);
+	}
+
+	// Conditions are taken as AiToon takes them: one resisted in every damage is ignored, one of a second
+	// or less hurts once, and the rest are suffered each second while they last.
+	public void OnApplyCondition(Condition cond) {
+		if (myHealth.isDead)
+			return;
+		int count = conditions.Count;
+		Damage[] damages = cond.FindDamageEffects();
+		if (damages.Length > 0 && System.Array.TrueForAll(damages, d => myHealth.GetResistance(d.type) >= d.amount)) {
+			Debug.Log("Resist condition.");
+			return;
+		}
+		if (cond.duration > 1.0f)
+			conditions.Add(new Condition(cond));
+		else if (!myHealth.OnDamage(new Hit(cond.sourceGO, cond.GetDamageEffects())))
+			return;
+		SetSpeedFactor(Mathf.Min(speedFactor, cond.GetMovementSpeed()));
+		if (count == 0)
+			StartCoroutine(SufferConditions());
+	}
+
+	// Each second the worst condition of each type hurts, and the worst movement factor of them all holds.
+	IEnumerator SufferConditions() {
+		while (conditions.Count > 0 && !myHealth.isDead) {
+			conditions.RemoveAll(c => !c.IsActive());
+			Dictionary<Condition.ConditionType, Condition> worst = new Dictionary<Condition.ConditionType, Condition>();
+			foreach (Condition cond in conditions) {
+				if (!worst.ContainsKey(cond.conditionType) || cond.amount > worst[cond.conditionType].amount)
+					worst[cond.conditionType] = cond;
+			}
+			float factor = 1.0f;
+			foreach (Condition cond in worst.Values) {
+				Hit hit = new Hit(cond.sourceGO, cond.GetDamageEffects());
+				if (hit.damageArray.Length > 0 && !myHealth.OnDamage(hit))
+					yield break;
+				factor = Mathf.Min(factor, cond.GetMovementSpeed());
+			}
+			SetSpeedFactor(factor);
+			yield return new WaitForSeconds(1.0f);
+		}
+	}
+
+	// The agent keeps its pace (half while roaming or going to work) times the factor, and stops under 0.01.
+	void SetSpeedFactor(float factor) {
+		speedFactor = factor;
+		myAgent.speed = maxSpeed * speedFactor * (myState == State.roam || myState == State.work ? 0.5f : 1.0f);
+		if (speedFactor < 0.01f)
+			myAgent.Stop();
+		else
+			myAgent.Resume();
 	}
 
 	public virtual void OnDie(GameObject killedBy) {

@@ -119,7 +119,7 @@ public class AiToon : MonoBehaviour {
 		if (bloodPrefab != null)
 			Instantiate(bloodPrefab, _myTrans.position, Quaternion.identity);
 		// Being hurt only picks a new target when we are not already chasing one.
-		if (targetGO == null)
+		if (targetGO == null && hit.source != null)
 			Pursue(hit.source);
 	}
 

@@ -99,7 +99,7 @@ public class MobAI : MonoBehaviour {
 		}
 
 		// In case we are roaming, we don't want to lose our agro...
-		if (myTargetObject == null) {
+		if (myTargetObject == null && hit.source != null) {
 			TargetObject(hit.source);
 		}
 	}

@@ -38,7 +38,7 @@ public class PlayerMaster : MonoBehaviour {
 	private AIMovement movement;
 	private GameObject target;
 	private float baseRegenRate;
-	private float baseDamage;
+	private float meleeBonus;				// The town's bonus now in baseHit
 	private float nextAttackTime;
 	private float lastKegReload;
 
@@ -59,7 +59,6 @@ public class PlayerMaster : MonoBehaviour {
 		energy = GetComponent<Energy>();
 		movement = GetComponent<AIMovement>();
 		baseRegenRate = health.regenRate;
-		baseDamage = baseHit.damageArray[0].amount;
 		baseHit.source = gameObject;
 		lastKegReload = Time.time;
 	}
@@ -71,9 +70,12 @@ public class PlayerMaster : MonoBehaviour {
 		return true;
 	}
 
-	// As BonusDamage reads the attribute, 0.2 makes the base hit 1.2 times as strong.
+	// As BonusDamage reads the attribute, 0.2 makes the base hit 1.2 times as strong. Only the change in the
+	// town's bonus is applied, so a banner's factor on the same hit stays in force.
 	public void OnBuilt(Building building) {
-		baseHit.damageArray[0].amount = baseDamage * (1.0f + TownCenter.Instance.bonusMeleeDamage);
+		float bonus = TownCenter.Instance.bonusMeleeDamage;
+		baseHit.damageArray[0].amount *= (1.0f + bonus) / (1.0f + meleeBonus);
+		meleeBonus = bonus;
 	}
 
 	void Update() {
@@ -159,8 +161,13 @@ public class PlayerMaster : MonoBehaviour {
 		if (Time.time < nextAttackTime)
 			return;
 		nextAttackTime = Time.time + ATTACK_DELAY;
-		if (isShooting)
+		if (isShooting) {
 			arrows--;
+			// The arrow in the quiver, if there is one, flies at the target's chest.
+			Arrow arrow = GetComponentInChildren<Arrow>();
+			if (arrow != null)
+				arrow.Shoot(target.transform.position + Vector3.up);
+		}
 		target.SendMessage("OnDamage", baseHit);
 	}
 

@@ -33,9 +33,14 @@ public class PowderKeg : MonoBehaviour {
 		StartCoroutine(KillCam());
 	}
 
+	// A keg kill counts under its kind as the player's other kills do.
 	void OnKilledTarget(GameObject victim) {
 		player.kegKills++;
 		player.totalKills++;
+		string kind = victim.name.Replace("(Clone)", "");
+		int count;
+		player.killStats.TryGetValue(kind, out count);
+		player.killStats[kind] = count + 1;
 	}
 
 	IEnumerator KillCam() {

@@ -51,7 +51,7 @@ public static partial class Scenes {
         mind.coinValue = coins;
         Kit.Box(m, 1, 2, 1).center = new Vector3(0, 1, 0);
         m.AddComponent<Rigidbody>().isKinematic = true;
-        GameObject agro = Kit.Obj("Agro", m);
+        GameObject agro = Kit.Obj("Agro", m, null, "Ignore Raycast");
         Kit.Sphere(agro, 8, true);
         agro.AddComponent<AiAgro>().tags = new string[] { "Player", "Villager" };
 

@@ -60,9 +60,11 @@ public static partial class Scenes {
         v.AddComponent<AIMind>();
         Kit.Box(v, 1, 2, 1).center = new Vector3(0, 1, 0);
         v.AddComponent<Rigidbody>().isKinematic = true;
-        GameObject agro = Kit.Obj("Agro", v);
+        GameObject agro = Kit.Obj("Agro", v, null, "Ignore Raycast");
         Kit.Sphere(agro, 8, true);
         agro.AddComponent<AiAgro>().tags = new string[] { "Enemy" };
+        // The quiver's arrow flies when the villager shoots a bow; no art, as RandomVillager hides the meshes it does not pick.
+        Kit.Obj("Arrow", Kit.Obj("Quiver", v, 0, 1.5f, -0.3f), 0, 1.5f, -0.3f).AddComponent<Arrow>().isAutoReturned = true;
         // The meshes RandomVillager picks from, by name.
         foreach (string mesh in new string[] { "villager_male_body", "villager_female_body", "villager_beard", "villager_hat",
                 "villager_hairB", "villager_boot", "villager_ponnytail", "villager_female_hair",

@@ -155,7 +155,7 @@ public static partial class Scenes {
 
     // The "Agro" trigger that reports foes with these tags to the building; its radius comes from "range".
     static void BuildingAgro(GameObject go, params string[] tags) {
-        GameObject agro = Kit.Obj("Agro", go);
+        GameObject agro = Kit.Obj("Agro", go, null, "Ignore Raycast");
         Kit.Sphere(agro, 1, true);
         agro.AddComponent<AiAgro>().tags = tags;
     }

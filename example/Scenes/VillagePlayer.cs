@@ -16,6 +16,8 @@ public static partial class Scenes {
         player.AddComponent<Energy>();
         player.GetComponent<Health>().regenRate = 1;
         Kit.Art(player);
+        // The quiver whose arrow flies when the player shoots.
+        Kit.Obj("Arrow", Kit.Obj("Quiver", player, 0, 1.5f, -6.3f), 0, 1.5f, -6.3f).AddComponent<Arrow>().isAutoReturned = true;
 
         PlayerMaster master = player.GetComponent<PlayerMaster>();
         master.kegPrefab = kegPrefab;

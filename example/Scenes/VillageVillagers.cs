@@ -24,6 +24,7 @@ public static partial class Scenes {
         Kit.Set(spawner, "critterPrefabs", new GameObject[] {
             wolf, Animal<RandomBear>("Bear", "BEAR", 20), Animal<RandomDeer>("Stag", "STAG", 15), Animal<RandomBoar>("Boar", "BOAR", 10) });
         Kit.Set(spawner, "maxCount", 4);
+        Kit.Set(spawner, "isMasterAnimal", true);
     }
 
     // An animal prefab: its name is the kill-count key, its skinned mesh the one its randomizer tints.
