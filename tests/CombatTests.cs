@@ -256,4 +256,20 @@ public class CombatTests {
         Assert.Equal(Condition.ConditionType.burning, Assert.Single(toon.worstConditions.Values).conditionType);
         Assert.Empty(errors);
     }
+
+    [Fact]
+    public void AKillWithNoSourceLeavesTheIdleMobAndToonDeadWithoutAnError() {
+        Arena();
+        Find("Frost").SetActive(false);
+        Find("Bolt").SetActive(false);
+        Find("VillagerB").transform.position = new Vector3(60, 0, 60);
+        Find("Archer").transform.position = new Vector3(-60, 0, 60);
+        Host.Frame();
+        foreach (string e in new[] { "Mob", "Toon" }) {
+            Find(e).SendMessage("OnDamage", new Hit(500));
+            Assert.True(Play.Get<Health>(e).isDead, e);
+            Assert.False(Play.Get<NavMeshAgent>(e).enabled, e);
+        }
+        Assert.Empty(errors);
+    }
 }

@@ -106,8 +106,11 @@ public class PlayerTests {
         player.arrows = 2;
         Press(KeyCode.Alpha3);
         Health far = Enemy(10, 0, 25);   // in bow range, out of melee reach
+        Arrow arrow = player.GetComponentInChildren<Arrow>();
         ClickOn(far);
+        Assert.Null(arrow.transform.parent);   // the quiver's arrow flies at the first shot
         Host.Run(3.5f);
+        Assert.Equal("Quiver", arrow.transform.parent.name);
         Assert.Equal(0, player.arrows);
         Assert.Equal(5, far.current);   // two shots of 10, then no arrows: the player closes in
         Host.Run(8);
@@ -232,6 +235,7 @@ public class PlayerTests {
         Assert.Equal(0, player.KegCount);
         Assert.Equal(1, player.kegKills);
         Assert.Equal(1, player.totalKills);
+        Assert.Equal(1, player.killStats["Goblin"]);
     }
 
     [Fact]
@@ -262,5 +266,37 @@ public class PlayerTests {
         Assert.True(player.SetBuilding(true));
         TownCenter.Instance.WaveStart();
         Assert.Equal(PlayerMaster.State.idle, player.myState);
+    }
+
+    [Fact]
+    public void FireballPassesTheGoblinsAgroSphereAndHitsIt() {
+        Health goblin = Play.Get<TutorialMapStart>("Tutorial").startMob.GetComponent<Health>();
+        player.transform.position = goblin.transform.position + new Vector3(4, 0, 0);
+        player.SendMessage("Stop");
+        Host.Frame();
+        ClickOn(goblin);
+        Click("QB2");
+        Press(KeyCode.X);
+        Host.Run(1);
+        Assert.InRange(goblin.max - goblin.current, 20, 30);
+    }
+
+    [Fact]
+    public void ABuildInsideTheBannersAuraLeavesTheHitAtBaseTimesBonusAfterLeaving() {
+        Plot banner = Play.Get<Plot>("Plots/Plot1"), tent = Play.Get<Plot>("Plots/Plot2");
+        banner.gameObject.SetActive(true);
+        tent.gameObject.SetActive(true);
+        Host.Frame();
+        banner.Build(Resources.Load("Structures/Banner") as GameObject);
+        TownCenter.Instance.OnFinishBuilt(banner);
+        player.transform.position = banner.transform.position + new Vector3(0, 0, -3);
+        player.SendMessage("Stop");
+        Host.Frame();
+        Assert.Equal(10 * 1.2f * 1.2f, player.baseHit.damageArray[0].amount, 3);   // the town's bonus and the aura's
+        tent.Build(Resources.Load("Structures/Tent") as GameObject);
+        TownCenter.Instance.OnFinishBuilt(tent);
+        Away();
+        Host.Frame();
+        Assert.Equal(10 * 1.2f, player.baseHit.damageArray[0].amount, 3);
     }
 }

@@ -121,14 +121,21 @@ public class VillagerTests {
         villager.transform.position = new Vector3(25, 0, -30);
         GameObject critter = CritterBeside(villager, 8);
         Health health = critter.GetComponent<Health>();
+        Arrow arrow = villager.GetComponentInChildren<Arrow>();
+        Transform quiver = arrow.transform.parent;
         villager.SendMessage("OnAgro", critter);
         Host.Frame();
         Assert.Equal(0, villager.arrowCount);
         Assert.Equal(health.max - 5, health.current);
         Assert.True(Vector3.Distance(villager.transform.position, critter.transform.position) > 7);
+        // The quiver's arrow flies at the critter's chest and is back in the quiver after its 3 s flight.
+        Assert.Null(arrow.transform.parent);
+        Assert.Equal(critter.transform.position + Vector3.up, arrow.targetPoint);
         Host.Run(2.98f);
         Assert.True(Vector3.Distance(villager.transform.position, critter.transform.position) <= 2);
         Assert.True(health.current < health.max - 5);
+        Host.Run(0.1f);
+        Assert.Equal(quiver, arrow.transform.parent);
     }
 
     [Fact]
@@ -173,5 +180,56 @@ public class VillagerTests {
         Assert.Equal(5, villager.myLevel);
         Assert.Equal(150, health.max);
         Assert.Equal(150, health.current);
+    }
+
+    [Fact]
+    public void ConditionsStopAndHurtAMobEachSecondUntilTheyWearOff() {
+        Play.Scene("village");
+        Host.Run(1);
+        GameObject goblin = Play.Get<TutorialMapStart>("Tutorial").startMob;
+        Health health = goblin.GetComponent<Health>();
+        Health player = Play.Get<Health>("Player");
+        player.transform.position = goblin.transform.position + new Vector3(5, 0, 0);
+        player.SendMessage("Stop");
+        health.resistances[(int)Damage.DamageType.ice] = 2;
+        goblin.SendMessage("OnApplyCondition", new Condition(null, Condition.ConditionType.frozen, 2, 5));
+        Assert.Empty(goblin.GetComponent<AIMind>().conditions);
+        goblin.SendMessage("OnApplyCondition", new Condition(null, Condition.ConditionType.poisoned, 5, 1.1f));
+        goblin.SendMessage("OnApplyCondition", new Condition(null, Condition.ConditionType.poisoned, 3, 1.1f));
+        goblin.SendMessage("OnApplyCondition", new Condition(null, Condition.ConditionType.paralyzed, 0, 1.1f));
+        goblin.SendMessage("OnAgro", player.gameObject);
+        Vector3 at = goblin.transform.position;
+        Host.Run(1.05f);
+        // The first poison hurts at once, then each second only the worst of the two; paralysed, it neither walks nor strikes.
+        Assert.Equal(health.max - 5 - 5, health.current);
+        Assert.Equal(at, goblin.transform.position);
+        Assert.Equal(player.max, player.current);
+        System.Threading.Thread.Sleep(1200);
+        Host.Run(3);
+        Assert.Equal(health.max - 5 - 5, health.current);
+        Assert.True(player.current < player.max);
+    }
+
+    [Fact]
+    public void DeleteCheatKillsTheCrittersWithoutCoinsOrAnErrorAndTheySinkAway() {
+        Play.Scene("village");
+        List<string> errors = new List<string>();
+        Host.log = line => { if (line.Contains("Exception")) errors.Add(line); };
+        MasterPlayerPrefs.isDevMode = MasterPlayerPrefs.isCheatsEnabled = true;
+        try {
+            Host.Run(3);
+            TownCenter.Instance.incomeRate = 0;
+            List<GameObject> critters = Critters();
+            int coins = TownCenter.Instance.coins;
+            Host.Press(KeyCode.Delete);
+            Host.Frame();
+            Assert.All(critters, c => Assert.True(c.GetComponent<Health>().isDead));
+            Assert.Equal(coins, TownCenter.Instance.coins);
+            Host.Run(11);
+            Assert.All(critters, c => Assert.True(c == null));
+            Assert.Empty(errors);
+        } finally {
+            MasterPlayerPrefs.isDevMode = MasterPlayerPrefs.isCheatsEnabled = false;
+        }
     }
 }
