@@ -254,8 +254,8 @@ public class AIMind : MonoBehaviour {
 		SetWeapon(WeaponType.bow);
 	}
 
-	// Conditions are taken as AiToon takes them: one resisted in every damage is ignored, one of a second
-	// or less hurts once, and the rest are suffered each second while they last.
+	// Conditions are taken as AiToon takes them: one whose every damage is within our resistance is ignored,
+	// one of a second or less hurts once, and the rest are suffered each second while they last.
 	public void OnApplyCondition(Condition cond) {
 		if (myHealth.isDead)
 			return;

@@ -276,7 +276,7 @@ public class PlayerTests {
         Host.Frame();
         ClickOn(goblin);
         Click("QB2");
-        Press(KeyCode.X);
+        Press(KeyCode.X);   // so that only the fireball hurts it
         Host.Run(1);
         Assert.InRange(goblin.max - goblin.current, 20, 30);
     }

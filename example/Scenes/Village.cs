@@ -63,7 +63,7 @@ public static partial class Scenes {
         GameObject agro = Kit.Obj("Agro", v, null, "Ignore Raycast");
         Kit.Sphere(agro, 8, true);
         agro.AddComponent<AiAgro>().tags = new string[] { "Enemy" };
-        // The quiver's arrow flies when the villager shoots a bow; no art, as RandomVillager hides the meshes it does not pick.
+        // The quiver's arrow flies at a bow's shots; no art, as RandomVillager hides every mesh it does not pick.
         Kit.Obj("Arrow", Kit.Obj("Quiver", v, 0, 1.5f, -0.3f), 0, 1.5f, -0.3f).AddComponent<Arrow>().isAutoReturned = true;
         // The meshes RandomVillager picks from, by name.
         foreach (string mesh in new string[] { "villager_male_body", "villager_female_body", "villager_beard", "villager_hat",
