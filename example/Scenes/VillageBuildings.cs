@@ -46,7 +46,7 @@ public static partial class Scenes {
 
         GameObject banner = BuildingPrefab("Banner", "Fighters nearby hit harder.", Building.BuildingClass.Defence, Building.PlotSize.small, 1, 40, 20);
         BuildingAttributes(banner, BuildingAttribute.AttributeType.bonus_melee_damage, 0.2f);
-        Kit.Sphere(Kit.Obj("Aura", banner), 6, true).gameObject.AddComponent<BonusDamage>();
+        Kit.Sphere(Kit.Obj("Aura", banner, null, "Ignore Raycast"), 6, true).gameObject.AddComponent<BonusDamage>();
 
         foreach (GameObject go in new[] { tent, fires[0], fires[1], fires[2], fletcher, market, barrier, beam, vampire, banner }) {
             Host.AddResource("Structures/" + go.name, go);
