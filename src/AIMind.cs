@@ -291,6 +291,9 @@ public class AIMind : MonoBehaviour {
 				factor = Mathf.Min(factor, cond.GetMovementSpeed());
 			}
 			SetSpeedFactor(factor);
+			// The loop ends as soon as none is left, as OnApplyCondition's count of zero assumes.
+			if (conditions.Count == 0)
+				yield break;
 			yield return new WaitForSeconds(1.0f);
 		}
 	}

@@ -91,7 +91,10 @@ public class AOECondition : MonoBehaviour {
 			}
 			
 			foreach( GameObject go in inside ){
-				go.SendMessage("OnApplyCondition",condition,SendMessageOptions.DontRequireReceiver);
+				// One destroyed while inside raises no exit and stays listed.
+				if(go != null){
+					go.SendMessage("OnApplyCondition",condition,SendMessageOptions.DontRequireReceiver);
+				}
 			}
 			yield return new WaitForSeconds(1.0f);
 		}
@@ -111,13 +114,13 @@ public class AOECondition : MonoBehaviour {
                        t.particleEmitter.emit = false;
                }
         }
-		yield return new WaitForSeconds(condition.duration * 0.05f + startDelay);
+		yield return new WaitForSeconds(condition.duration * 0.05f);
 		
 		isActive = false;
 		collider.enabled = false;
 		
 		for (int i = 0; i<7 ; i++){
-			audio.volume = 1f/(i);
+			audio.volume = 1f - i/6f;
 			yield return new WaitForSeconds(0.5f);
 		}
 		

@@ -76,8 +76,8 @@ public class AiToon : MonoBehaviour {
 
 	void Awake() {
 		_collider = GetComponent<Collider>();
-		if (name == string.Empty)
-			name = gameObject.name;
+		if (mobName == string.Empty)
+			mobName = gameObject.name;
 
 		// Pick a random level
 		if (levelMax > level) {
@@ -148,8 +148,8 @@ public class AiToon : MonoBehaviour {
 	}
 
 	void OnAgroExit(GameObject go) {
-		// Went out of agro range
-		if (!(targetGO == null)) {
+		// Our target went out of agro range
+		if (!(targetGO == null) && go == targetGO) {
 			// Losing a target moves the roaming centre to where the target was, so we wander
 			// around that spot from now on.
 			homePosition = targetGO.transform.position;
@@ -303,6 +303,9 @@ public class AiToon : MonoBehaviour {
 		// The first tick happens immediately, and later ticks follow every 1 s.
 		while (conditions.Count > 0) {
 			ApplyConditonsEffects();
+			// The loop ends as soon as none is left, as OnApplyCondition's count of zero assumes.
+			if (conditions.Count == 0)
+				yield break;
 			yield return new WaitForSeconds(1.0f);
 			if (_health.isDead) {
 				conditions.Clear();

@@ -264,4 +264,41 @@ public class CombatTests {
         }
         Assert.Empty(errors);
     }
+
+    [Fact]
+    public void AConditionTakenJustAfterTheLastExpiredTicksOnceASecond() {
+        Arena();
+        Find("Frost").SetActive(false);
+        Find("Bolt").SetActive(false);
+        Host.Frame();
+        // The toon and a wave mob: each burns 1, the loop finds it expired, then a burning of 2 starts.
+        Health[] burnt = { Play.Get<Health>("Toon"), Play.Get<Health>("Troll") };
+        float[] before = { burnt[0].current, burnt[1].current };
+        foreach (Health h in burnt) h.SendMessage("OnApplyCondition", new Condition(null, Condition.ConditionType.burning, 1, 1.1f));
+        Thread.Sleep(1200);
+        Host.Run(1.05f);
+        foreach (Health h in burnt) h.SendMessage("OnApplyCondition", new Condition(null, Condition.ConditionType.burning, 2, 5));
+        Host.Run(1.05f);
+        Assert.Equal(before[0] - 5, burnt[0].current, 3);
+        Assert.Equal(before[1] - 5, burnt[1].current, 3);
+        Assert.Empty(errors);
+    }
+
+    [Fact]
+    public void TheToonKeepsFightingItsTargetWhenAnotherVillagerPassesThroughItsAgro() {
+        Arena();
+        Find("Frost").SetActive(false);
+        Find("Bolt").SetActive(false);
+        Host.Run(1);
+        Transform passer = Find("VillagerB").transform;
+        passer.position = Find("Toon").transform.position + new Vector3(3, 0, 0);
+        Host.Frame();
+        passer.position = new Vector3(60, 0, 60);
+        Host.Run(1);   // a swing begun before lands
+        Health archer = Play.Get<Health>("Archer");
+        float before = archer.current;
+        Host.Run(3);
+        Assert.True(archer.current < before);
+        Assert.Empty(errors);
+    }
 }
