@@ -390,7 +390,7 @@ public class AIMovement : MonoBehaviour
 		Vector3 castPos = myTransform.forward * 0.5f + myTransform.position + new Vector3(0, 1, 0);
 
 		// Only way to hit a target is to scale the ray with our current movement
-		if(Physics.Raycast(castPos, myTransform.forward, out rayHit, 1.5f + mySpeed, layerMask) && rayHit.collider.gameObject != null && rayHit.collider.gameObject != myTarget) 
+		if(Physics.Raycast(castPos, myTransform.forward, out rayHit, 1.5f + mySpeed, layerMask) && rayHit.collider.gameObject != null && rayHit.collider.transform != myTarget) 
 		{
 			AvoidanceRay(rayHit);
 		}

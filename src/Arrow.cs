@@ -19,8 +19,9 @@ public class Arrow : MonoBehaviour {
 	private float life = 3f;
 	public bool doAutoDestroy = true;
 	
-	void  Start (){
-		// Records the pose relative to the quiver so ReturnToQuiver can restore it.
+	void  Awake (){
+		// Records the pose relative to the quiver so ReturnToQuiver can restore it. Awake runs before
+		// any Shoot, even one on the frame the arrow is made.
 		originalQuiverPosition = transform.localPosition;
 		originalQuiverRotation = transform.localRotation;
 		quiver = transform.parent;
@@ -57,7 +58,7 @@ public class Arrow : MonoBehaviour {
 	}
 	
 	public void  Shoot ( Vector3 target ){
-		// Shoot can run before Start has cached the transform.
+		// Shoot can run before Awake on an arrow that has never been active.
 		if (myTransform == null)
 			myTransform = transform;
 		isDisabled = false;

@@ -65,12 +65,14 @@ public class MobAI : MonoBehaviour {
 		myTransform = transform;
 		myWeaponTrail = GetComponent<MeleeWeaponTrail>();
 		myCollider = GetComponent<Collider>();
-		myMinimapIcon = myTransform.FindChild("minimap-marker-enemy").gameObject;
+		Transform minimapMarker = myTransform.FindChild("minimap-marker-enemy");
+		myMinimapIcon = minimapMarker != null ? minimapMarker.gameObject : null;
 		if (myMinimapIcon) {
 			myMinimapIcon.transform.position = myMinimapIcon.transform.position + new Vector3(0f, 30f, 0);
 			myMinimapIcon.SetActive(true);
 		}
-		myAgro = myTransform.FindChild("Agro").gameObject;
+		Transform agro = myTransform.FindChild("Agro");
+		myAgro = agro != null ? agro.gameObject : null;
 		if (myAgro != null) {
 			myAgro.SetActive(true);
 		}

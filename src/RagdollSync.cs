@@ -90,9 +90,9 @@ public class RagdollSync : MonoBehaviour {
 		// replace meshes, active those that are dying ignore pooled
 		Dictionary<string, Transform> sourceRenderersByName = new Dictionary<string, Transform>();
 		foreach(Renderer renderer in renderersFrom) {
-			// Dictionary.Add throws if two visible source renderers share a name.
+			// Of two visible source renderers that share a name, the later one is kept.
 			if(renderer.isVisible && renderer.tag != "Projectile") {
-				sourceRenderersByName.Add(renderer.name, renderer.transform);
+				sourceRenderersByName[renderer.name] = renderer.transform;
 			}
 		}
 		

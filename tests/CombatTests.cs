@@ -301,4 +301,42 @@ public class CombatTests {
         Assert.True(archer.current < before);
         Assert.Empty(errors);
     }
+
+    [Fact]
+    public void AnArrowShotBeforeItsFirstFrameStillReturnsToItsQuiver() {
+        Arena();
+        GameObject arrow = Find("Archer/Quiver/Arrow");
+        Vector3 rest = arrow.transform.position;
+        arrow.GetComponent<Arrow>().Shoot(new Vector3(0, 1.5f, 60));
+        Host.Run(3.5f);
+        Assert.Equal("Quiver", arrow.transform.parent.name);
+        Assert.Equal(rest, arrow.transform.position);
+    }
+
+    [Fact]
+    public void AWaveMobWithTwoMeshesOfOneNameGivesWayToItsRagdoll() {
+        Arena();
+        Host.Frame();
+        GameObject troll = Find("Troll");
+        // Two visible meshes of one name, as a model's left and right pieces may be.
+        Kit.Art(Kit.Obj("strap", troll));
+        Kit.Art(Kit.Obj("strap", troll));
+        troll.SendMessage("OnDamage", new Hit(1000));
+        Host.Frame();
+        Assert.Null(Find("Troll"));
+        Assert.NotNull(Find("TrollRagdoll(Clone)"));
+        Assert.Empty(errors);
+    }
+
+    [Fact]
+    public void AMobWithoutAMarkerOrAnAgroChildStillStarts() {
+        Arena();
+        // Neither child is under the mob when it starts.
+        Find("Mob/minimap-marker-enemy").transform.parent = null;
+        Find("Mob/Agro").transform.parent = null;
+        Host.Frame();
+        MobAI mob = Play.Get<MobAI>("Mob");
+        Assert.Same(mob.gameObject, mob.baseHit.source);
+        Assert.Empty(errors);
+    }
 }
