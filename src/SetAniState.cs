@@ -75,7 +75,8 @@ public class SetAniState : MonoBehaviour {
 	/// new speed is stored only when that array has clips.
 	/// </summary>
 	public void SetAttackSpeeds(float meleeSpeed, float rangedSpeed){
-		if(melee_attack.Length > 0 ){
+		// A model without attack states leaves melee_attack holding one null.
+		if(melee_attack.Length > 0 && melee_attack[0] != null){
 			meleeAttackSpeed = meleeSpeed;
 			foreach(AnimationClip clip in melee_attack){
 				myAnimation[clip.name].speed = meleeAttackSpeed;
@@ -92,9 +93,9 @@ public class SetAniState : MonoBehaviour {
 	public void SetState(ToonState newState ){
 		AnimationClip newClip = null;
 		
-		// Asking for the current state does nothing, so a playing clip is not restarted every
-		// frame.
-		if(newState == toonState)
+		// Asking for the state whose clip is playing does nothing, so a playing clip is not
+		// restarted every frame. A state set on toonState from outside is played by Update.
+		if(newState == lastState)
 			return;
 		
 		switch (newState){
@@ -243,7 +244,7 @@ public class SetAniState : MonoBehaviour {
 	/// </summary>
 	public string GetPlayingClip(){
 		foreach( AnimationState state in myAnimation){
-			if(animation.IsPlaying(state.name)){
+			if(myAnimation.IsPlaying(state.name)){
 				return state.name;
 			}
 		}
@@ -290,7 +291,7 @@ public class SetAniState : MonoBehaviour {
 		if(hit.Length == 0){
 			hit = FindClipsNamed("hit");
 		}
-		if(hit.Length == 0){
+		if(hit[0] == null){
 			hit = FindClipsNamed("hurt");
 		}
 		
@@ -313,6 +314,9 @@ public class SetAniState : MonoBehaviour {
 	}
 	
 	private void SetLooping(AnimationClip clip, bool isLooped){
+		// A state the model lacks leaves its clip null.
+		if(clip == null)
+			return;
 		if(isLooped){
 			clip.wrapMode = WrapMode.Loop;
 		}else{
@@ -360,6 +364,7 @@ public class SetAniState : MonoBehaviour {
 		
 		int i = Random.Range(0,melee_attack.Length);
 		toonState = ToonState.attack_melee;
+		lastState = ToonState.attack_melee;
 		myAnimation.CrossFade(melee_attack[i].name);
 		return melee_attack[i].length;
 	}

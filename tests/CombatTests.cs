@@ -339,4 +339,18 @@ public class CombatTests {
         Assert.Same(mob.gameObject, mob.baseHit.source);
         Assert.Empty(errors);
     }
+
+    [Fact]
+    public void AModelWithoutRunOrAttackStartsPlaysHurtForHitAndAStateSetFromOutside() {
+        Arena();
+        GameObject model = Kit.Obj("Model", null, 0, 0, -10);
+        Animation clips = model.AddComponent<Animation>();
+        foreach (string name in new[] { "idle", "walk", "hurt" }) clips.AddClip(new AnimationClip(name, 0.5f), name);
+        SetAniState state = model.AddComponent<SetAniState>();
+        Host.Frame();
+        state.toonState = ToonState.hit;   // as a script sets it
+        Host.Frame();
+        Assert.True(clips.IsPlaying("hurt"));
+        Assert.Empty(errors);
+    }
 }
