@@ -14,7 +14,7 @@ public class BonusDamage : MonoBehaviour {
 	private float maxRadius=5;
 	private float maxSize=10;
 	private float orgSize=2.5f;
-	private float bonusDamagePercent=0.20f;
+	private float bonusDamagePercent=1.20f;
 
 	void Start () 
 	{
@@ -25,7 +25,7 @@ public class BonusDamage : MonoBehaviour {
 			{
 				if(attribute.attribute == BuildingAttribute.AttributeType.bonus_melee_damage)
 				{
-					// The attribute becomes a multiplier: 0.2 gives 1.2. The default 0.20 applies
+					// The attribute becomes a multiplier: 0.2 gives 1.2. The default 1.20 applies
 					// only when no such attribute exists.
 					bonusDamagePercent = 1+attribute.amount;
 				}
@@ -56,11 +56,10 @@ public class BonusDamage : MonoBehaviour {
 			return;
 		}
 		
-		// The shared baseHit is changed in place. Exit divides by the same factor to undo it, so
-		// the factor must stay fixed and nonzero while anyone is inside.
-		hit.damageArray[0].amount *= bonusDamagePercent;
-		
+		// The shared baseHit is changed in place, once per listed object. Exit divides by the same
+		// factor to undo it, so the factor must stay fixed and nonzero while anyone is inside.
 		if(!targets.ContainsKey(other.gameObject)) {
+			hit.damageArray[0].amount *= bonusDamagePercent;
 			targets.Add(other.gameObject, hit);
 		}
 		if(emitter != null) {

@@ -182,6 +182,7 @@ public class VampireObelisk : MonoBehaviour {
 				beams[i].myTargetHealth = h;
 				beams[i].myTargetGO = go;
 				targets.Add( go );
+				break;
 			}
 		}
 	}
@@ -265,7 +266,7 @@ public class VampireObelisk : MonoBehaviour {
 
 		if ( storedHealth > 0.0f && healBeam.myTargetHealth != null ) {
 			// Never takes more than what is stored.
-			float healAmount = Mathf.Min( storedHealth, 0.5f ); //0.5hp/second
+			float healAmount = Mathf.Min( storedHealth, 0.5f * Time.deltaTime ); //0.5hp/second
 			storedHealth -= healAmount;
 			healBeam.myTargetHealth.Heal( healAmount );
 		}

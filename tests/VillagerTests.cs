@@ -232,4 +232,52 @@ public class VillagerTests {
             MasterPlayerPrefs.isDevMode = MasterPlayerPrefs.isCheatsEnabled = false;
         }
     }
+
+    [Fact]
+    public void AnAuraOnABuildingWithoutABonusRaisesTheHitOnceForAVillagerWithTwoColliders() {
+        Play.Scene("village");
+        Host.Frame();
+        GameObject yard = Host.FindPath("TownCenter/Lumberyard");
+        GameObject aura = Kit.Obj("Aura", yard, "Untagged", "Ignore Raycast");
+        aura.transform.position = yard.transform.position;
+        Kit.Sphere(aura, 4, true).gameObject.AddComponent<BonusDamage>();
+        // A villager whose body has a second collider enters the aura by both.
+        AIMind villager = Villagers()[0];
+        Kit.Sphere(villager.gameObject, 0.5f, false);
+        Hit hit = villager.baseHit;
+        float before = hit.damageArray[0].amount;
+        villager.transform.position = yard.transform.position;
+        Host.Frame();
+        Assert.Equal(before * 1.2f, hit.damageArray[0].amount, 4);
+        villager.transform.position += new Vector3(50, 0, 0);
+        Host.Frame();
+        Assert.Equal(before, hit.damageArray[0].amount, 4);
+    }
+
+    [Fact]
+    public void AVampireObeliskDrainsTwoEnemiesWithItsTwoBeamsAndHealsHalfAPointASecond() {
+        Play.Scene("village");
+        Host.Frame();
+        Plot plot = Play.Get<Plot>("Plots/Plot1");
+        plot.gameObject.SetActive(true);
+        Host.Frame();
+        plot.Build(Resources.Load("Structures/Vampire Obelisk") as GameObject);
+        TownCenter.Instance.OnFinishBuilt(plot);
+        // Two enemies and an ally in its range.
+        Health[] near = new Health[3];
+        for (int i = 0; i < 3; i++) {
+            GameObject go = Kit.Obj(i < 2 ? "Foe" : "Ally", null, i < 2 ? "Enemy" : "Villager", "Agents");
+            go.transform.position = plot.plotBuilding.position + new Vector3(3 + i, 0, 0);
+            Kit.Box(go, 1, 2, 1);
+            go.AddComponent<Rigidbody>().isKinematic = true;
+            near[i] = go.AddComponent<Health>();
+        }
+        Host.Run(1);
+        Assert.True(near[0].current < 100 && near[1].current < 100);
+        Object.Destroy(near[0].gameObject);
+        Object.Destroy(near[1].gameObject);
+        near[2].current = 50;
+        Host.Run(2);
+        Assert.InRange(near[2].current, 50.5f, 51.5f);
+    }
 }

@@ -41,7 +41,7 @@ public static partial class Scenes {
         BuildingAttributes(vampire, BuildingAttribute.AttributeType.range, 10, BuildingAttribute.AttributeType.cooldown, 4, BuildingAttribute.AttributeType.damage, 5);
         BuildingAgro(vampire, "Enemy", "Player", "Villager");
         VampireObelisk drain = vampire.AddComponent<VampireObelisk>();
-        Kit.Set(drain, "beams", BuildingBeams(drain, BuildingBeam(vampire, "Beam1")));
+        Kit.Set(drain, "beams", BuildingBeams(drain, BuildingBeam(vampire, "Beam1"), BuildingBeam(vampire, "Beam2")));
         Kit.Set(drain, "healBeam", BuildingBeams(drain, BuildingBeam(vampire, "HealBeam")).GetValue(0));
 
         GameObject banner = BuildingPrefab("Banner", "Fighters nearby hit harder.", Building.BuildingClass.Defence, Building.PlotSize.small, 1, 40, 20);
