@@ -11,11 +11,11 @@ public class ChildHeldric : MonoBehaviour {
 	}
 	
 	/// <summary>
-	/// Effects spawn 0.75 above the dummy. The push uses the unnormalised offset, so a farther
-	/// dummy is pushed harder.
+	/// Effects spawn 0.75 above the dummy, or above us without one. The push uses the unnormalised
+	/// offset, so a farther dummy is pushed harder.
 	/// </summary>
 	void OnMeleeHit () {
-		Vector3 fxpos = (dummy.transform.position + new Vector3(0, 0.75f, 0));
+		Vector3 fxpos = ((dummy != null ? dummy.transform : transform).position + new Vector3(0, 0.75f, 0));
         if(hitFXprefab != null)
         Instantiate(hitFXprefab, fxpos, Quaternion.identity);
         if (hitAudioClip != null)

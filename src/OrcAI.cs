@@ -341,6 +341,7 @@ public class OrcAI : MonoBehaviour {
 			GameObject tempObject = myTargetObject;
 			LostTarget();
 			ignoreTarget = tempObject;
+			targetedTime = Time.time;
 			yield break;
 		}
 		

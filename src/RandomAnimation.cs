@@ -29,6 +29,8 @@ public class RandomAnimation : MonoBehaviour
 			yield return new WaitForSeconds (delay);
 
 		myAni.Play (clipNames [Random.Range (0, clipNames.Length)]);
+		// The animator enters the played state on its next update.
+		yield return null;
 		while (!myAni.GetCurrentAnimatorStateInfo (0).IsTag ("idle") ) {
 			yield return new WaitForSeconds(0.5f);
 		}

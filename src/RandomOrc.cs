@@ -48,7 +48,7 @@ public class RandomOrc : MonoBehaviour {
 		// Generic gear
 		if (!EnableMatch ("boot", 0.8f))
 			EnableMatch ("shoe", 0.8f);
-		AddHealth(EnableMatch ("cloth", 0.8f), 5f);
+		health.max += AddHealth(EnableMatch ("cloth", 0.8f), 5f);
 
 		if (weapon == WeaponType.random) {
 			// Integer Range(0,7) yields 0–6, so a random roll gives punch through mace. Staff is
@@ -82,7 +82,7 @@ public class RandomOrc : MonoBehaviour {
 
 		case WeaponType.spear:
 			while (!EnableMatch("orc_spear", 0.6f)) ;
-			EnableMatch("shield", 0.7f);
+			hasShield = EnableMatch("shield", 0.7f);
 			break;
 		case WeaponType.staff:
 			while (!EnableMatch("orc_staff", 0.6f)) ;
