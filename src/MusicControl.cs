@@ -142,11 +142,14 @@ public class MusicControl : MonoBehaviour
 	}
 	
 	/// <summary>
-	/// Reports the main source first, then the intro/outro source, and 0 when neither is playing.
+	/// Reports the main source first, then the intro/outro source, and 0 when neither is playing
+	/// or there is no current track (before the first one, or while muted).
 	/// </summary>
 	public float currentVolume{
 		get{
-			if(currentTrack.mainAudioSource.isPlaying){
+			if(currentTrack == null){
+				return 0.0f;
+			}else if(currentTrack.mainAudioSource.isPlaying){
 				return currentTrack.mainAudioSource.volume;
 			}else if(currentTrack.fadeAudioSource != null && currentTrack.fadeAudioSource.isPlaying){
 				return currentTrack.fadeAudioSource.volume;
@@ -192,6 +195,7 @@ public class MusicControl : MonoBehaviour
 			track.fadeAudioSource.clip = track.postClip;
 			track.fadeAudioSource.time = 0f;
 			track.fadeAudioSource.Play();
+			track.fadeAudioSource.volume = 0f;
 			
 			// The step is fadeScale × deltaTime of the resuming frame. At 50 fps that is 5 × 0.02
 			// = 0.1, so 0.2 goes to 0.18, then 0.162, and so on. Lerp never reaches 0, so the
@@ -258,6 +262,8 @@ public class MusicControl : MonoBehaviour
 			// The main loop starts once half the intro has played. With an 8 s intro it starts 4 s
 			// after the fade-in loop ends.
 			yield return new WaitForSeconds(track.fadeAudioSource.clip.length * .5f);
+			if(track.state != MusicTrack.State.fadeIn)
+				yield break;
 			if(track.mainAudioSource.clip == null)
 			{
 				track.mainAudioSource.clip = track.clip;

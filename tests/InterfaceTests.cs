@@ -161,6 +161,24 @@ public class InterfaceTests : IDisposable {
     }
 
     [Fact]
+    public void MusicFadesALoopUnderItsOutroAndStaysSilentWhenMutedDuringAnIntro() {
+        Play.Scene("village");
+        Host.Run(1);
+        MusicControl music = Play.Get<MusicControl>("Music");
+        AudioSource drums = Play.Get<AudioSource>("Music/battle-battle-drums");
+        music.CrossFadeRandomTrack(MusicControl.TrackType.battle);
+        music.CrossFadeRandomTrack(MusicControl.TrackType.tense);
+        Host.Run(1);
+        Assert.True(drums.isPlaying);   // still fading under the outro
+        Host.Run(8);   // the intro has faded in; its loop waits for half of it
+        Key(KeyCode.F10);
+        Assert.Equal(0f, music.currentVolume);
+        Host.Run(5);
+        Assert.DoesNotContain(music.GetComponentsInChildren<AudioSource>(false), s => s.isPlaying);
+        NoErrorLine();
+    }
+
+    [Fact]
     public void SandboxSoundsPlayAtTheirTimes() {
         Play.Scene("sandbox");
         Host.Frame();
