@@ -15,14 +15,14 @@ public class ToonAudio : MonoBehaviour {
 	private bool isTalking = false;
 
 	/// <summary>
-	/// Falls back to the parent's source. If neither has one, clips play at this position through
-	/// PlayClipAtPoint.
+	/// Falls back to the parent's source, if there is a parent. If neither has one, clips play at
+	/// this position through PlayClipAtPoint.
 	/// </summary>
 	void Start()
 	{
 		if(myAudioSource == null)
 			myAudioSource = GetComponent<AudioSource>();
-		if(myAudioSource == null)
+		if(myAudioSource == null && transform.parent != null)
 			myAudioSource = transform.parent.GetComponent<AudioSource>();
 		myTransform = transform;
 	}
@@ -108,8 +108,14 @@ public class ToonAudio : MonoBehaviour {
 		isTalking = false;
 	}
 	
+	void OnDisable()
+	{
+		// Deactivation stops SpeakClipTimer before it clears isTalking.
+		isTalking = false;
+	}
+	
 	public AudioClip GetDieClip()
 	{
-		return clips.die[Random.Range(0, clips.die.Length)];
+		return clips.RandomClip(clips.die);
 	}
 }

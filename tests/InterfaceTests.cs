@@ -200,6 +200,21 @@ public class InterfaceTests : IDisposable {
     }
 
     [Fact]
+    public void VoiceOnARootWithNoSourceOrDieClipPlaysAtItsPointAndTalksAgainOnceReactivated() {
+        Play.Scene("sandbox");
+        ToonAudio crier = new GameObject("Crier").AddComponent<ToonAudio>();
+        Host.Frame();
+        AudioClip call = new AudioClip("call", 2);
+        Assert.Equal(2f, crier.PlayClip(call));
+        Assert.Null(crier.GetDieClip());
+        Assert.Equal(2f, crier.SayClip(call));
+        crier.gameObject.SetActive(false);
+        crier.gameObject.SetActive(true);
+        Assert.Equal(2f, crier.SayClip(call));
+        NoErrorLine();
+    }
+
+    [Fact]
     public void InterfaceHelpersShowTheirLabelsAndSendTheirMessages() {
         Play.Scene("village");
         Host.Frame();
