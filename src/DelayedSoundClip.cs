@@ -19,21 +19,24 @@ public class DelayedSoundClip : MonoBehaviour {
 	{
 		if (delay > 0)
 		{
+			float wait = delay;
 			if(randomize)
 			{
-				// Overwrites delay, so with loop each wait is drawn around the previous one. For
-				// example, 2 s may become 1.4, then 2.0.
-				delay = Random.Range(delay * 0.5f, delay * 1.5f);
+				// Each wait is drawn around delay itself, so with loop the waits do not drift. For
+				// example, 2 s may become 1.4, then 2.5.
+				wait = Random.Range(delay * 0.5f, delay * 1.5f);
 			}
 			
-			yield return new WaitForSeconds(delay);
+			yield return new WaitForSeconds(wait);
 		}
 		
 		AudioSource.PlayClipAtPoint(sound, transform.position, volume);
 
 		if (loop)
 		{
-			// Loops by starting a new coroutine, playing at the object's current position.
+			// Loops by starting a new coroutine, playing at the object's current position. It waits
+			// a frame first, so a delay of 0 plays once a frame instead of recursing without end.
+			yield return null;
 			StartCoroutine(DelayPlay());
 		}
 	}

@@ -200,6 +200,15 @@ public class InterfaceTests : IDisposable {
     }
 
     [Fact]
+    public void BirdsLoopingWithNoDelayCallOnceAFrameWithoutEnd() {
+        Play.Scene("sandbox");
+        Host.Frame();
+        Play.Get<DelayedSoundClip>("Birds").delay = 0;
+        Host.Run(5);   // past the 4 s wait already begun
+        NoErrorLine();
+    }
+
+    [Fact]
     public void VoiceOnARootWithNoSourceOrDieClipPlaysAtItsPointAndTalksAgainOnceReactivated() {
         Play.Scene("sandbox");
         ToonAudio crier = new GameObject("Crier").AddComponent<ToonAudio>();
