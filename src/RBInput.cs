@@ -360,8 +360,8 @@ public class RBInput
 		KeyCode[] keys = GetButtonKeyCodes(button);
 		
 		// Only the first bound key is shown: "Alpha1" shows as "1" and "Mouse0" as "Mouse left
-		// click".
-		string text = keys[0].ToString();
+		// click". A button left with no keys shows as "None", as an unknown one does.
+		string text = keys.Length > 0 ? keys[0].ToString() : KeyCode.None.ToString();
 		text = text.Replace("Alpha", string.Empty);
 		
 		text = text.Replace("Mouse0", "Mouse left click");

@@ -40,7 +40,7 @@ public class UIRBInputButton : MonoBehaviour {
 		if ( RBInput.GetButtonDown(button) ) {
 			SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver );
 				
-			if ( condition == ButtonCondition.ButtonDown && callFunction != string.Empty ) {
+			if ( condition == ButtonCondition.ButtonDown && ( ! isOnClick ) && callFunction != string.Empty ) {
 				receiver.SendMessage (callFunction);
 			}
 		}

@@ -473,6 +473,27 @@ public class InterfaceTests : IDisposable {
     }
 
     [Fact]
+    public void AButtonLeftWithNoKeysShowsNoneOnTheKeysPage() {
+        Play.Scene("village");
+        Host.Frame();
+        RBInput.RemoveButton("Powder Keg", KeyCode.V);
+        Click("Interface/OptionsButton");
+        Click(Options + "/KeysTab");
+        Assert.Equal("None", Play.Get<UILabel>(Options + "/Pages/Keys/PowderKeg").text);
+        NoErrorLine();
+    }
+
+    [Fact]
+    public void AKeyButtonThatCallsOnClickOnItsPressCallsOncePerPressAndRelease() {
+        Play.Scene("village");
+        Host.Frame();
+        Play.Get<UIRBInputButton>("HUD/BuildButton").condition = UIRBInputButton.ButtonCondition.ButtonDown;
+        Key(KeyCode.B);
+        Assert.True(Play.Get<ShowPlots>("Plots").isShown);
+        NoErrorLine();
+    }
+
+    [Fact]
     public void ArrowAndLetterKeysSwitchTheOptionsTabsThroughTheHorizontalButton() {
         Play.Scene("village");
         Host.Frame();
