@@ -27,7 +27,7 @@ public class Footsteps : MonoBehaviour
 		
 		if ( ( Mathf.Abs( diffTime - normalizedTime ) < 0.1f ) && footStepToogle )
 		{
-			int randomIndex = (int)Mathf.Floor( Random.value * (float)footStepClips.Length );
+			int randomIndex = Random.Range( 0, footStepClips.Length );
 			footStepAudioSource.clip = footStepClips[randomIndex];
 			footStepAudioSource.Play();
 			footStepAudioSource.pitch = Random.Range( 0.65f, 0.75f );
@@ -43,7 +43,7 @@ public class Footsteps : MonoBehaviour
 		
 		if ( ( Mathf.Abs( diffTime - normalizedTime ) < 0.1f ) && footStepToogle )
 		{
-			int randomIndex = (int)Mathf.Floor( Random.value * (float)footStepClips.Length );
+			int randomIndex = Random.Range( 0, footStepClips.Length );
 			footStepAudioSource.clip = footStepClips[randomIndex];
 			footStepAudioSource.Play();
 			footStepAudioSource.pitch = Random.Range( 0.75f, 0.85f );

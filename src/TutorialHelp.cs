@@ -28,7 +28,7 @@ public class TutorialHelp : MonoBehaviour {
 	void Update()
 	{
 		// Help opens the tutorial only when no window is registered. While it runs, Cancel stops
-		// it and any other key advances.
+		// it on its release and any other key advances.
 		if ( RBInput.GetButtonDown("Game Help") && ( ! isRunning) && ( WindowManager.count == 0f) )
 		{
 			StartTutorial();
@@ -39,7 +39,7 @@ public class TutorialHelp : MonoBehaviour {
 			{
 				StopTutorial ();
 			}
-			else if ( Input.anyKeyDown )
+			else if ( Input.anyKeyDown && ( ! RBInput.GetButtonDown("Cancel") ) )
 			{
 				NextScreen ();
 			}

@@ -44,6 +44,9 @@ public class UISavedSlider : MonoBehaviour {
 
 	void Reset()
 	{
-		slider.value = originalValue;
+		// The editor also calls Reset when the component is added, before Awake sets slider.
+		if ( slider != null ) {
+			slider.value = originalValue;
+		}
 	}
 }

@@ -87,11 +87,9 @@ public class WindowManager {
 	}
 	
 	public void UnRegisterAll() {
-		// Iterates a copy because entries are removed inside the loop.
+		// Iterates a copy because entries are removed inside the loop, destroyed ones too.
 		foreach ( GameObject windowObject in _openWindowList.ToArray() ) {
-			if ( windowObject != null ) {
-				_openWindowList.Remove (windowObject);
-			}
+			_openWindowList.Remove (windowObject);
 		} 
 		lastClose = timeNow;
 	}

@@ -81,7 +81,7 @@ public class InterfaceTests : IDisposable {
         Assert.Equal(0f, Time.timeScale);
         Key(KeyCode.Space);
         Assert.True(!Find("Interface/Help/Screen1").activeSelf && Find("Interface/Help/Screen2").activeSelf);
-        Key(KeyCode.Escape);   // its press steps, its release closes
+        Key(KeyCode.Escape);   // its release closes
         Host.Run(0.6f);
         Assert.Empty(Find("Interface/Help").GetComponentsInChildren<UILabel>(false));
         Assert.Equal(1f, Time.timeScale);
