@@ -81,7 +81,7 @@ public class InterfaceTests : IDisposable {
         Assert.Equal(0f, Time.timeScale);
         Key(KeyCode.Space);
         Assert.True(!Find("Interface/Help/Screen1").activeSelf && Find("Interface/Help/Screen2").activeSelf);
-        Key(KeyCode.Escape);   // its press steps, its release closes
+        Key(KeyCode.Escape);   // its release closes
         Host.Run(0.6f);
         Assert.Empty(Find("Interface/Help").GetComponentsInChildren<UILabel>(false));
         Assert.Equal(1f, Time.timeScale);
@@ -161,6 +161,24 @@ public class InterfaceTests : IDisposable {
     }
 
     [Fact]
+    public void MusicFadesALoopUnderItsOutroAndStaysSilentWhenMutedDuringAnIntro() {
+        Play.Scene("village");
+        Host.Run(1);
+        MusicControl music = Play.Get<MusicControl>("Music");
+        AudioSource drums = Play.Get<AudioSource>("Music/battle-battle-drums");
+        music.CrossFadeRandomTrack(MusicControl.TrackType.battle);
+        music.CrossFadeRandomTrack(MusicControl.TrackType.tense);
+        Host.Run(1);
+        Assert.True(drums.isPlaying);   // still fading under the outro
+        Host.Run(8);   // the intro has faded in; its loop waits for half of it
+        Key(KeyCode.F10);
+        Assert.Equal(0f, music.currentVolume);
+        Host.Run(5);
+        Assert.DoesNotContain(music.GetComponentsInChildren<AudioSource>(false), s => s.isPlaying);
+        NoErrorLine();
+    }
+
+    [Fact]
     public void SandboxSoundsPlayAtTheirTimes() {
         Play.Scene("sandbox");
         Host.Frame();
@@ -178,6 +196,30 @@ public class InterfaceTests : IDisposable {
         Host.SetAxis("Vertical", 0);
         Assert.StartsWith("step-grass", feet.clip.name);
         Assert.InRange(feet.volume, 0.35f * 0.05f, 0.5f * 0.05f);   // walking steps
+        NoErrorLine();
+    }
+
+    [Fact]
+    public void BirdsLoopingWithNoDelayCallOnceAFrameWithoutEnd() {
+        Play.Scene("sandbox");
+        Host.Frame();
+        Play.Get<DelayedSoundClip>("Birds").delay = 0;
+        Host.Run(5);   // past the 4 s wait already begun
+        NoErrorLine();
+    }
+
+    [Fact]
+    public void VoiceOnARootWithNoSourceOrDieClipPlaysAtItsPointAndTalksAgainOnceReactivated() {
+        Play.Scene("sandbox");
+        ToonAudio crier = new GameObject("Crier").AddComponent<ToonAudio>();
+        Host.Frame();
+        AudioClip call = new AudioClip("call", 2);
+        Assert.Equal(2f, crier.PlayClip(call));
+        Assert.Null(crier.GetDieClip());
+        Assert.Equal(2f, crier.SayClip(call));
+        crier.gameObject.SetActive(false);
+        crier.gameObject.SetActive(true);
+        Assert.Equal(2f, crier.SayClip(call));
         NoErrorLine();
     }
 
@@ -427,6 +469,27 @@ public class InterfaceTests : IDisposable {
         Host.Run(0.4f);
         Host.Release(KeyCode.Space);
         Assert.True(Play.Get<Rigidbody>("Dummy").velocity.z > 0.5f);
+        NoErrorLine();
+    }
+
+    [Fact]
+    public void AButtonLeftWithNoKeysShowsNoneOnTheKeysPage() {
+        Play.Scene("village");
+        Host.Frame();
+        RBInput.RemoveButton("Powder Keg", KeyCode.V);
+        Click("Interface/OptionsButton");
+        Click(Options + "/KeysTab");
+        Assert.Equal("None", Play.Get<UILabel>(Options + "/Pages/Keys/PowderKeg").text);
+        NoErrorLine();
+    }
+
+    [Fact]
+    public void AKeyButtonThatCallsOnClickOnItsPressCallsOncePerPressAndRelease() {
+        Play.Scene("village");
+        Host.Frame();
+        Play.Get<UIRBInputButton>("HUD/BuildButton").condition = UIRBInputButton.ButtonCondition.ButtonDown;
+        Key(KeyCode.B);
+        Assert.True(Play.Get<ShowPlots>("Plots").isShown);
         NoErrorLine();
     }
 
