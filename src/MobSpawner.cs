@@ -98,14 +98,14 @@ public class MobSpawner : MonoBehaviour {
 			Debug.Log("Mob Spawn Areas found: "+mobAreas.Length);
 		}
 		
-		// Enemies already placed on the map are registered with weight 1, so MobCount, FindMob and
-		// OnDie include them.
+		// Enemies already placed on the map are registered with weight 0, as they were never added to
+		// currentWeightValue, so MobCount, FindMob and OnDie include them.
 		if (TownCenter.Instance.mapID > 1)
 		{
 			GameObject[] mobs = GameObject.FindGameObjectsWithTag("Enemy");
 			foreach(GameObject mob in mobs)
 			{
-				mobDic.Add(mob, 1);
+				mobDic.Add(mob, 0);
 			}
 		}
 		
@@ -182,7 +182,8 @@ public class MobSpawner : MonoBehaviour {
 					}
 					TownCenter.Instance.WaveStart();
 				}
-				// availWeight is local to this pass. Spawn raises currentWeightValue itself.
+				// availWeight is local to this pass, which ends once it is spent; weight that a kill
+				// frees meanwhile is refilled by the next pass. Spawn raises currentWeightValue itself.
 				int availWeight = maxWaveWeightValue - currentWeightValue;
 				int spawnCount = 0;
 			
@@ -190,7 +191,7 @@ public class MobSpawner : MonoBehaviour {
 				// of the time, and entry 0 is always tried. For example, with a budget of 8 and
 				// weights 1, 3, 5 at indexes 0 to 2, one pass may spawn 5, then 3, leaving 0. If
 				// nothing eligible fits, this loop waits a frame at a time until the wave ends.
-				while (currentWeightValue < maxWaveWeightValue){
+				while (currentWeightValue < maxWaveWeightValue && availWeight > 0){
 					for(int i=waveMobArray.Length-1; i>=0; i--)
 					{
 						if(waveMobArray[i].minWaveNum > waveNumber)
@@ -349,8 +350,8 @@ public class MobSpawner : MonoBehaviour {
 			return;
 		}
 		
-		// The seconds skipped are passed on before the timers are reset.
-		TownCenter.Instance.EarlyNextWave(nextSpawnTime-Time.time);
+		// The seconds skipped, if any, are passed on before the timers are reset.
+		TownCenter.Instance.EarlyNextWave(Mathf.Max(0f, nextSpawnTime-Time.time));
 		
 		isEnabled = true;
 		nextSpawnTime = Time.time;

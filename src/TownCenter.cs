@@ -517,7 +517,8 @@ public class TownCenter : MonoBehaviour {
         // Loook for changes in heal rate
         if (startHealRate != bonusHealRate) {
             foreach (GameObject go in villagers) {
-                go.GetComponent<Health>().regenRate = villagerBaseHealRate * (1.0f + bonusHealRate);
+                if (go != null)
+                    go.GetComponent<Health>().regenRate = villagerBaseHealRate * (1.0f + bonusHealRate);
             }
         }
     }
@@ -827,10 +828,11 @@ public class TownCenter : MonoBehaviour {
             startPoint = villagerSpawnPoints[Random.Range(0, villagerSpawnPoints.Length)].position;
         }
         // Picks a point in a square of side 2 * radius, not a circle, then snaps it to the NavMesh
-        // within radius.
+        // within radius. With no NavMesh that near, the start point is used.
         Vector3 randPnt = new Vector3(Random.Range(startPoint.x - radius, startPoint.x + radius), startPoint.y, Random.Range(startPoint.z - radius, startPoint.z + radius));
         NavMeshHit foundPoint;
-        NavMesh.SamplePosition(randPnt, out foundPoint, radius, 1);
+        if (!NavMesh.SamplePosition(randPnt, out foundPoint, radius, 1))
+            return startPoint;
         return foundPoint.position;
     }
 

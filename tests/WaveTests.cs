@@ -71,6 +71,35 @@ public class WaveTests {
     }
 
     [Fact]
+    public void AKilledPrePlacedEnemyOfALaterMapLeavesTheBudgetAsItWas() {
+        Play.Scene("village");
+        MobSpawner s = Spawner();
+        Play.Get<TownCenter>("TownCenter").mapID = 2;
+        // The start mob stands for an enemy placed on a later map, which reports its death to the spawner.
+        GameObject mob = Play.Get<TutorialMapStart>("Tutorial").startMob;
+        mob.GetComponent<Health>().dieNotify = s.gameObject;
+        Host.Frame();
+        mob.SendMessage("OnDamage", new Hit(5000));
+        s.SpawnNow();
+        Host.Run(1.1f);
+        Assert.Equal(5, LiveWeight());
+    }
+
+    [Fact]
+    public void StartingAPausedWaveNowAfterItsTimeCostsNoCoins() {
+        Play.Scene("village");
+        MobSpawner s = Spawner();
+        TownCenter town = Play.Get<TownCenter>("TownCenter");
+        Host.Frame();
+        s.startDelay = 2;
+        s.Disable();
+        Host.Run(3);
+        int coins = town.coins;
+        s.SpawnNow();   // as a double click on the wave timer, which shows 0s
+        Assert.Equal(coins, town.coins);
+    }
+
+    [Fact]
     public void SpawnerStopPausesAtItsWaveCountUntilEnabled() {
         Play.Scene("village");
         MobSpawner s = Spawner();
