@@ -100,6 +100,8 @@ public class BuildWindow : MonoBehaviour {
 	}
 
 	void OnDisable() {
+		// Deactivating stops ProcessBuildList, so the next OnEnable must be free to start it again.
+		isUpdating = false;
 		WindowManager.Instance.Close( gameObject );
 
 		CloseWindow();
@@ -402,6 +404,10 @@ public class BuildWindow : MonoBehaviour {
 
 	/// Input
 	void Update() {
+		// With an empty list or nothing selected there is nothing to move between.
+		if ( buildingList.Count == 0 || selected == null ) {
+			return;
+		}
 		if ( RBInput.GetButtonDown( "Up" ) ) {
 			// Selection wraps around. If the selection is not in the list, IndexOf gives -1, so Up
 			// goes to the last item and Down to the first.

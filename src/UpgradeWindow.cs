@@ -74,6 +74,8 @@ public class UpgradeWindow : MonoBehaviour
 
     void OnDisable()
     {
+        // Deactivating stops ProcessBuildList, so the next OnEnable must be free to start it again.
+        isUpdating = false;
         CloseWindow();
     }
 
@@ -288,7 +290,7 @@ public class UpgradeWindow : MonoBehaviour
             NGUITools.SetActive(upgradeButton, false);
         else
             NGUITools.SetActive(upgradeButton, true);
-        if (newBuilding.canSell)
+        if (selectedBuilding.canSell)
             NGUITools.SetActive(sellButton, true);
         else
             NGUITools.SetActive(sellButton, false);

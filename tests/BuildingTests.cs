@@ -245,8 +245,10 @@ public class BuildingTests {
     }
 
     [Fact]
-    public void APlotWithNoBuildingInTheFilterShowsNoBuildButton() {
+    public void APlotWithNoBuildingInTheFilterShowsNoBuildButtonAndIgnoresUpAndDown() {
         Village(1000);
+        int thrown = 0;
+        Host.log = line => { if (line.Contains("Exception")) thrown++; };
         Click("HUD/BuildButton");
         Host.Frame();
         Host.Pick(Host.FindPath("Plots/Plot1"));
@@ -257,5 +259,11 @@ public class BuildingTests {
         Host.Pick(Host.FindPath("Plots/Wall"));
         Assert.Empty(Listed(Host.FindPath("Windows/BuildWindow/BuildAreaPanel/Table").transform));
         Assert.False(Host.FindPath("Windows/BuildWindow/BuildButton").activeSelf);
+        Host.Press(KeyCode.UpArrow);
+        Host.Frame();
+        Host.Frame();
+        Host.Press(KeyCode.DownArrow);
+        Host.Frame();
+        Assert.Equal(0, thrown);
     }
 }
