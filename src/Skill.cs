@@ -76,9 +76,10 @@ public class Skill
         } else {
             // play spell audio
             if (castAudio != null) AudioSource.PlayClipAtPoint(castAudio, skillGO.transform.position);
+            // Lives as long as the condition plus its delay, for example 7 + 0 = 7s, or
+            // AutoDestruct's default 10s without a condition, as for Heal.
+            AutoDestruct destroyer = skillGO.AddComponent<AutoDestruct>();
             if (condition != null){
-                AutoDestruct destroyer = skillGO.AddComponent<AutoDestruct>();
-                // Lives as long as the condition plus its delay, for example 7 + 0 = 7s.
                 destroyer.destroyTimeSecs = condition.duration+condition.delay;
             }
         }

@@ -7,7 +7,7 @@ using System.Collections.Generic;
 	/// </summary>
 	public class SkillSystem {
         private Dictionary<string,Skill> _skills = new Dictionary<string,Skill>();
-        private static bool isLoaded = false;
+        private bool isLoaded = false;
         public Skill GetSkill(string name){
             Skill s;
             // Unknown or differently cased names leave s null, so callers get null.
@@ -101,7 +101,7 @@ using System.Collections.Generic;
             skill.range = 5;
             skill.cooldown = 20;
             skill.energy = 10;
-            skill.condition = new Condition(null, Condition.ConditionType.paralyzed, 0.25f, 5, 0);
+            skill.condition = new Condition(null, Condition.ConditionType.slowed, 0.25f, 5, 0);
 
             skill.canTarget = Skill.TargetTypes.enemy;
             _skills.Add(skill.title, skill); 

@@ -205,6 +205,16 @@ public class PlayerTests {
         GameObject area = Host.FindPath("Tainted Soil");
         Assert.NotNull(area);
         Assert.Equal(goblin.transform.position, area.transform.position);
+        Assert.NotNull(Host.FindPath("Player/Heal"));
+        Host.Run(10.5f);
+        Assert.Null(Host.FindPath("Player/Heal"));   // Heal has no condition: AutoDestruct's default 10 s
+    }
+
+    [Fact]
+    public void ASecondSkillSystemLoadsItsOwnCatalog() {
+        SkillSystem skills = new SkillSystem();
+        skills.init();
+        Assert.NotNull(skills.GetSkill("Heal"));
     }
 
     [Fact]
