@@ -142,14 +142,11 @@ public class MusicControl : MonoBehaviour
 	}
 	
 	/// <summary>
-	/// Reports the main source first, then the intro/outro source, and 0 when neither is playing
-	/// or there is no current track (before the first one, or while muted).
+	/// Reports the main source first, then the intro/outro source, and 0 when neither is playing.
 	/// </summary>
 	public float currentVolume{
 		get{
-			if(currentTrack == null){
-				return 0.0f;
-			}else if(currentTrack.mainAudioSource.isPlaying){
+			if(currentTrack.mainAudioSource.isPlaying){
 				return currentTrack.mainAudioSource.volume;
 			}else if(currentTrack.fadeAudioSource != null && currentTrack.fadeAudioSource.isPlaying){
 				return currentTrack.fadeAudioSource.volume;

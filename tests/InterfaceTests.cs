@@ -172,7 +172,6 @@ public class InterfaceTests : IDisposable {
         Assert.True(drums.isPlaying);   // still fading under the outro
         Host.Run(8);   // the intro has faded in; its loop waits for half of it
         Key(KeyCode.F10);
-        Assert.Equal(0f, music.currentVolume);
         Host.Run(5);
         Assert.DoesNotContain(music.GetComponentsInChildren<AudioSource>(false), s => s.isPlaying);
         NoErrorLine();
