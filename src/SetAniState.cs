@@ -57,7 +57,7 @@ public class SetAniState : MonoBehaviour {
 		if(myAnimation == null){
 			myAnimation = (Animation)GetComponent(typeof(Animation));
 		}
-		myTransform = (Transform)transform;
+		myTransform = transform;
 		lastPosition = transform.position;
 		
 		InitClips();
