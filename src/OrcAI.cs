@@ -338,9 +338,9 @@ public class OrcAI : MonoBehaviour {
 		// verify next frame target health
 		Health targetHealth = myTargetObject.GetComponent<Health>();
 		if(targetHealth.isDead || targetHealth.isImmune) {
-			GameObject tempObject = myTargetObject;
+			GameObject oldTarget = myTargetObject;
 			LostTarget();
-			ignoreTarget = tempObject;
+			ignoreTarget = oldTarget;
 			targetedTime = Time.time;
 			yield break;
 		}
@@ -397,20 +397,20 @@ public class OrcAI : MonoBehaviour {
 	}
 	
 	void RotateToTarget() {
-		Quaternion localRotation = myTransform.rotation;
+		Quaternion oldRotation = myTransform.rotation;
 		// Looks at the target at its own height so the orc stays upright.
 		myTransform.LookAt(new Vector3(myTargetObject.transform.position.x, myTransform.position.y, myTargetObject.transform.position.z));
 		// With turnSpeed 4 at 60 fps, it covers about 7% of the remaining turn each frame.
-		myTransform.rotation = Quaternion.Slerp(localRotation, myTransform.rotation, turnSpeed * Time.deltaTime);
+		myTransform.rotation = Quaternion.Slerp(oldRotation, myTransform.rotation, turnSpeed * Time.deltaTime);
 	}
 	
 	void RotateToPath() {
-		Quaternion localRotation = myTransform.rotation;
+		Quaternion oldRotation = myTransform.rotation;
 		myTransform.LookAt(myAgent.nextPosition);
-		myTransform.rotation = Quaternion.Slerp(localRotation, myTransform.rotation, turnSpeed * Time.deltaTime);
+		myTransform.rotation = Quaternion.Slerp(oldRotation, myTransform.rotation, turnSpeed * Time.deltaTime);
 		
 		// Clamped to 45 degrees, and both directions map to 0 to 1. For example 22.5 gives 0.5.
-		float turnAmount = myTransform.rotation.eulerAngles.y - localRotation.eulerAngles.y;
+		float turnAmount = myTransform.rotation.eulerAngles.y - oldRotation.eulerAngles.y;
 		if(turnAmount > 0) {
 			myAnimator.SetFloat("direction", Mathf.Min(turnAmount,45)/45);
 		}
