@@ -217,9 +217,9 @@ public class VampireObelisk : MonoBehaviour {
 		// rate is the stored amount per second, capped at 5/s. With 40 stored it is 5/s; with 2
 		// stored it is 2/s.
 		if ( storedHealth > 0.0f && healBeam.myTargetGO != null ) {		// if we have some health stored and are healing we allies
-			float dmgValue = Mathf.Min( storedHealth * Time.deltaTime, 5.0f * Time.deltaTime );
-			storedHealth -= dmgValue;
-			healBeam.myTargetHealth.Heal( dmgValue );
+			float healAmount = Mathf.Min( storedHealth * Time.deltaTime, 5.0f * Time.deltaTime );
+			storedHealth -= healAmount;
+			healBeam.myTargetHealth.Heal( healAmount );
 		} else if ( storedHealth < maxStoredHealth ) {		// do this if we can store more damage
 			float dmgValue = damage * Time.deltaTime;
 			// Clamped so storedHealth never passes the maximum. With 99.8 stored and 0.5 drained,
