@@ -30,8 +30,7 @@ public class TownCenter : MonoBehaviour {
 			// Population is a summed building attribute, so with no population buildings the cap
 			// is 0 and VillagerRespawn never spawns. Example: limit 25 and buildings giving 10
 			// make a cap of 10.
-			int b1population = (int)buildingAttributeValues[(int)BuildingAttribute.AttributeType.population];
-            return Mathf.Min(populationLimit, b1population);
+            return Mathf.Min(populationLimit, (int)buildingAttributeValues[(int)BuildingAttribute.AttributeType.population]);
         }
 	}
 
