@@ -478,7 +478,7 @@ public class TownCenter : MonoBehaviour {
         for (int i = 0; i < buildingAttributeValues.Length; i++) {
             buildingAttributeValues[i] = 0.0f;
         }
-        float roundOut = 0.0f;
+        float maxHealRate = 0.0f;
         int buildingCount = 0;
 
         // Find all buildings
@@ -499,8 +499,8 @@ public class TownCenter : MonoBehaviour {
                         buildingAttributeValues[(int)battri.attribute] = Mathf.Min(buildingAttributeValues[(int)battri.attribute] + battri.amount, MAX_MELEE_BONUS);
                         break;
                     case BuildingAttribute.AttributeType.bonus_heal_rate:
-                        roundOut = Mathf.Max(roundOut, battri.amount);
-                        buildingAttributeValues[(int)battri.attribute] = roundOut;
+                        maxHealRate = Mathf.Max(maxHealRate, battri.amount);
+                        buildingAttributeValues[(int)battri.attribute] = maxHealRate;
                         break;
                     case BuildingAttribute.AttributeType.villager_weapons:
                     case BuildingAttribute.AttributeType.build_discount:
@@ -852,22 +852,22 @@ public class TownCenter : MonoBehaviour {
 
         // At most three villagers on the Agents layer within 35 units that are idle, moving or
         // roaming are sent to random points within 3 units of the call.
-        Collider[] villainsInArea = Physics.OverlapSphere(point, 35.0f, 1 << LayerMask.NameToLayer("Agents"));
+        Collider[] agentsInArea = Physics.OverlapSphere(point, 35.0f, 1 << LayerMask.NameToLayer("Agents"));
         if (helpFXprefab != null) {
             Instantiate(helpFXprefab, point + new Vector3(0.0f, 0.1f, 0.0f), Quaternion.identity);
         }
 
-        int loop = 0;
-        foreach (Collider col in villainsInArea) {
+        int sent = 0;
+        foreach (Collider col in agentsInArea) {
             if (col.tag == "Villager") {
-                AIMind sound = col.gameObject.GetComponent<AIMind>();
-                if (sound.myState == AIMind.State.idle || sound.myState == AIMind.State.move || sound.myState == AIMind.State.roam) {
-                    loop++;
+                AIMind mind = col.gameObject.GetComponent<AIMind>();
+                if (mind.myState == AIMind.State.idle || mind.myState == AIMind.State.move || mind.myState == AIMind.State.roam) {
+                    sent++;
                     Vector3 nextPoint = new Vector3(Random.Range(point.x - 3.0f, point.x + 3.0f), point.y, Random.Range(point.z - 3.0f, point.z + 3.0f));
-                    sound.SetDestination(nextPoint);
+                    mind.SetDestination(nextPoint);
                 }
             }
-            if (loop >= 3) {
+            if (sent >= 3) {
                 return;
             }
         }
