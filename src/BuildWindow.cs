@@ -158,17 +158,17 @@ public class BuildWindow : MonoBehaviour {
 
 		foreach ( int id in BuildList.buildingList.Keys ) {
 			GameObject go = BuildList.buildingList[ id ];
-			Building g = go.GetComponent<Building>();
+			Building building = go.GetComponent<Building>();
 			// Only base-level buildings whose tech is unlocked are listed.
-			if ( g.upgradeLevel > 1 || g.techLevel > TownCenter.Instance.techLevel ) {		// Hide upgrades or locked building tech
+			if ( building.upgradeLevel > 1 || building.techLevel > TownCenter.Instance.techLevel ) {		// Hide upgrades or locked building tech
 				continue;
 			}
-			if ( filterClass != Building.BuildingClass.All && filterClass != g.buildingClass ) {
+			if ( filterClass != Building.BuildingClass.All && filterClass != building.buildingClass ) {
 				continue;
 			}
 
 			// Filter out building by plot type
-			if ( selectedPlot.plotSize != g.plotSize ) {
+			if ( selectedPlot.plotSize != building.plotSize ) {
 				continue;
 			}
 
@@ -176,7 +176,7 @@ public class BuildWindow : MonoBehaviour {
 			GameObject li = NGUITools.AddChild( buildListTransform.gameObject, BuildingListPrefab );
 			// Names read "shortName:id", and data[1] is parsed later. A shortName containing ':'
 			// would break that parsing.
-			li.name = g.shortName + ":" + id;	// Attach data from BuildList
+			li.name = building.shortName + ":" + id;	// Attach data from BuildList
 			li.transform.parent = buildListTransform;
 
 			// First item should be selected

@@ -199,8 +199,8 @@ public class ShowPlots : MonoBehaviour
         foreach (GameObject go in plots.Keys)
         {
             // Open plots have no building and are skipped.
-            bool isSpawned = plots[go];
-            if (isSpawned)
+            bool isOpen = plots[go];
+            if (isOpen)
                 continue;
             Plot plot = go.GetComponent<Plot>();
             Building bldg = plot.plotBuilding;

@@ -205,8 +205,8 @@ public class UpgradeWindow : MonoBehaviour
 
     GameObject GetPreviewPrefab()
     {
-        string[] s1 = selected.name.Split(':');
-        int index = int.Parse(s1[1]);
+        string[] data = selected.name.Split(':');
+        int index = int.Parse(data[1]);
         return BuildList.buildingList[index];
     }
 
@@ -378,8 +378,8 @@ public class UpgradeWindow : MonoBehaviour
     bool SetBuildingItem(GameObject go)
     {
         UILabel label = go.GetComponentInChildren<UILabel>();
-        string[] s1 = go.name.Split(':');
-        int index = int.Parse(s1[1]);
+        string[] data = go.name.Split(':');
+        int index = int.Parse(data[1]);
         Building building = BuildList.buildingList[index].GetComponent<Building>();
         // These are the same labeling rules as UpdateBuildList, so the periodic refresh keeps the
         // list's look.
