@@ -32,8 +32,7 @@ public class VictoryStats : MonoBehaviour {
 		UpdateLabel ("Player/Orcs", player.killStats["Orc"].ToString ("N0"));
 		UpdateLabel ("Player/Trolls", player.killStats["Troll"].ToString ("N0"));
 		
-		int animals = 0;
-		animals = player.killStats["Wolf"] + player.killStats["Bear"] + player.killStats["Stag"] + player.killStats["Boar"];
+		int animals = player.killStats["Wolf"] + player.killStats["Bear"] + player.killStats["Stag"] + player.killStats["Boar"];
 		
 		UpdateLabel ("Player/Animals", animals.ToString ("N0"));
 			
@@ -44,8 +43,7 @@ public class VictoryStats : MonoBehaviour {
 		UpdateLabel ("Player/Keg", player.kegKills.ToString ("N0"));
 		UpdateLabel ("Player/Unarmed", player.unarmedKills.ToString ("N0"));		
 		
-		int villagerAnimalKills = 0;
-		villagerAnimalKills = AIMind.killStats["Wolf"] + AIMind.killStats["Bear"] + AIMind.killStats["Stag"] + AIMind.killStats["Boar"];
+		int villagerAnimalKills = AIMind.killStats["Wolf"] + AIMind.killStats["Bear"] + AIMind.killStats["Stag"] + AIMind.killStats["Boar"];
 		
 		UpdateLabel ("Villagers/Animals", villagerAnimalKills.ToString ("N0"));			
 		
@@ -85,8 +83,8 @@ public class VictoryStats : MonoBehaviour {
 		UpdateLabel ("Total/Deaths", (player.deaths + TownCenter.Instance.villagerDeathCount).ToString ("N0"));
 		// The grand total also includes Building.killCount, the same value shown in the Structures
 		// row.
-		int totalks = player.totalKills + totalVillagerKills + Building.killCount;
-		UpdateLabel ("Total/Totals", totalks.ToString ("N0"));
+		int totalKills = player.totalKills + totalVillagerKills + Building.killCount;
+		UpdateLabel ("Total/Totals", totalKills.ToString ("N0"));
 		
 		// On map 10 the quit button is swapped for continueButton, but only when both exist.
 		if(TownCenter.Instance.mapID == 10) {
