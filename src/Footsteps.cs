@@ -62,10 +62,10 @@ public class Footsteps : MonoBehaviour
 		
 		if( !footStepToogle ) return;
 		
-		float s = myAnimator.GetFloat( "speed" );
+		float speed = myAnimator.GetFloat( "speed" );
 		// Speed above 0.5 uses run sounds, 0.1 to 0.5 uses walk sounds, and 0.1 or below is
 		// silent.
-		if ( s > 0.5f )
+		if ( speed > 0.5f )
 		{
 			// Both phases of the cycle are checked so that each foot gets a sound.
 			FootStepRunSound( 0.95f );
@@ -73,7 +73,7 @@ public class Footsteps : MonoBehaviour
 		}                                   // so this ensures that we get every step
 		else           // otherwise we miss step sounds.
 		{
-			if( s > 0.1f ){
+			if( speed > 0.1f ){
 			FootStepSound( 0.95f );
 			FootStepSound( 0.45f ); // repeating, but sound is knida out of sync,
 			}                           // so this ensures that we get every step

@@ -481,8 +481,8 @@ public class MusicControl : MonoBehaviour
 	}
 	
 	public void Status(){
-		foreach(List<MusicTrack> track in musicCollection.Values){
-			foreach(MusicTrack mt in track){
+		foreach(List<MusicTrack> tracks in musicCollection.Values){
+			foreach(MusicTrack mt in tracks){
 				Debug.Log("Track: "+mt.clip.name+" Status: "+mt.state.ToString()+" isPlaying:"+mt.mainAudioSource.isPlaying);
 			}
 		}

@@ -40,8 +40,8 @@ public class UISliderLabel : MonoBehaviour {
 		} else {
 			// The slider maps linearly onto minValue..minValue+range, capped at maxValue. With the
 			// defaults, 0.5 shows as 50.
-			float num = Mathf.Clamp( minValue + range * slider.value, minValue, maxValue );
-			label.text = prefix + num.ToString(numberFormat) + suffix;
+			float value = Mathf.Clamp( minValue + range * slider.value, minValue, maxValue );
+			label.text = prefix + value.ToString(numberFormat) + suffix;
 		}
 	}
 }
