@@ -473,8 +473,6 @@ public class RBInput
 			return null;
 		}
 		
-		Axis axis = axisMap[axisName];
-		
-		return axis;
+		return axisMap[axisName];
 	}
 }
