@@ -25,7 +25,7 @@ public class AIMaster : MonoBehaviour {
 		void Update () {
 		
 		if(Input.GetKeyUp(KeyCode.Insert)) 
-		{myAnimator.SetBool("isDead",false);;}
+		{myAnimator.SetBool("isDead",false);}
 		//Die
 		if(myAnimator.GetBool("isDead")){
 			// Only Insert, which is checked above, can clear the dead state.
@@ -121,7 +121,7 @@ public class AIMaster : MonoBehaviour {
 			if(Mathf.Abs(direction) > 0.1){
 				// The turn rate is 150 degrees/s at speed 0, 75 at speed 1 and 187.5 at speed
 				// -0.5.
-				transform.Rotate(Vector3.up, direction * Time.deltaTime * (150.0f - 75.0f * (ver / 1f)));
+				transform.Rotate(Vector3.up, direction * Time.deltaTime * (150.0f - 75.0f * ver));
 			}
 		}
 		

@@ -149,7 +149,7 @@ public class AiToon : MonoBehaviour {
 
 	void OnAgroExit(GameObject go) {
 		// Our target went out of agro range
-		if (!(targetGO == null) && go == targetGO) {
+		if (targetGO != null && go == targetGO) {
 			// Losing a target moves the roaming centre to where the target was, so we wander
 			// around that spot from now on.
 			homePosition = targetGO.transform.position;
@@ -210,7 +210,7 @@ public class AiToon : MonoBehaviour {
 			return;
 
 		// Choose what to do...
-		if (!(targetGO == null)) {
+		if (targetGO != null) {
 			Health targetHealth = targetGO.GetComponent<Health>();
 			// A target with no Health component counts the same as a dead one. It is dropped and
 			// we go back to roaming.
@@ -547,7 +547,7 @@ public class AiToon : MonoBehaviour {
 	// Called to adjust our move speed / turn speed and also to freeze us (i.e. DOT slow / freeze spells or frozen terrain)
 	private void AdjustSpeeds() {
 		// If we are pursuing, use our original speed update our movement speed factors with that
-		if (!(targetGO == null)) {
+		if (targetGO != null) {
 			_agent.speed = maxSpeed * speedFactor;
 			_agent.angularSpeed = maxTurn * speedFactor;
 		} else {

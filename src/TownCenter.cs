@@ -803,10 +803,10 @@ public class TownCenter : MonoBehaviour {
             }
             if (!mapSecrets.isComplete && Application.loadedLevelName == mapSecrets.mapName && pickupArray != null) {
                 int childCount = 0;
-                foreach (ItemPickup childGO in pickupArray) {
+                foreach (ItemPickup pickup in pickupArray) {
                     // Destroyed pickups compare equal to null, so this counts the ones still in
                     // the level. The achievement completes when none are left.
-                    if (childGO != null)
+                    if (pickup != null)
                         childCount++;
                 }
 
